@@ -737,7 +737,7 @@ public class AIController : SimpleFSM
 					{
 						foreach(WorldPickup a in ((CratePickup)targetPickup).contents)
 						{
-							if(a is GunPickup && ((GunPickup)a).gunDescriptor != null && ((GunPickup)a).gunDescriptor.type != GunType.FISTS)
+							if(a is GunPickup && ((GunPickup)a).gunDescriptor != null && ((GunPickup)a).gunDescriptor.type != Gun.Type.FISTS)
 							{
 								a.photonView.RPC("PickUp", PhotonTargets.MasterClient, aiPlayer.photonView.viewID);
 								wentFirst = true;
@@ -802,7 +802,7 @@ public class AIController : SimpleFSM
 
 						if(gp != null)
 						{
-							if(gp.IsHidden() || gp.GetGunType() == GunType.FISTS )
+							if(gp.IsHidden() || gp.GetGunType() == Gun.Type.FISTS )
 							{
 								continue;
 							}

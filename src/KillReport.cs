@@ -1,3 +1,4 @@
+using KillType = KillParams.KillType;
 using UnityEngine;
 using UnityEngine.UI;
 

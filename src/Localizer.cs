@@ -50,7 +50,7 @@ public class Localizer : MonoBehaviour
     /// Looks up id in the current language, with English for unsupported languages; an unknown id
     /// gives an empty string.
     /// </summary>
-    public static string String(string id, bool allcaps, params string[] replacements)
+    public static string String(string id, bool allcaps = false, params string[] replacements)
     {
         SystemLanguage lang = CurrentSystemLanguage();
         string str = string.Empty;

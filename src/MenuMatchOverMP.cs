@@ -159,7 +159,7 @@ public class MenuMatchOverMP : Menu {
 				}
 
 				// A pistol counts 10 less, so a common pistol scores 0 of 30.
-				if (d.type == Gun.GunDescriptor.Type.PISTOL) {
+				if (d.type == Gun.Type.PISTOL) {
 					numerator -= 10;
 				}
 			}

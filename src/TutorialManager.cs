@@ -612,7 +612,7 @@ public class TutorialManager : MatchManager
                     //drop a random weapon around the player, with a specific rarity
 
                     GunPickup newGun = GunPickup.CreateRandom(rarity);
-                    newGun.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f)), out normPos) + Vector3.up * .5f, 
+                    newGun.Drop(Arena.Current().NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f)), out normPos) + Vector3.up * .5f, 
                         (Random.Range(0, 2) == 0 ? Quaternion.Euler(Vector3.forward * 180) : Quaternion.identity) * Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)));
 
                     if(newGun.GetGunType() != Gun.Type.PISTOL)
@@ -638,7 +638,7 @@ public class TutorialManager : MatchManager
                     break;
                 case LootArea.LootType.CLOTHING:
                     ClothingPickup newLoot = ClothingPickup.CreateRandom(rarity);
-                    newLoot.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f)), out normPos) + Vector3.up * .5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)));
+                    newLoot.Drop(Arena.Current().NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f)), out normPos) + Vector3.up * .5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)));
                     break;
                 case LootArea.LootType.CONSUMABLES:
                     switch (Util.WeightedChoice<int>(new float[] { ServerSideSettings.CurrentSettings().ammoDropRate, ServerSideSettings.CurrentSettings().healthDropRate, ServerSideSettings.CurrentSettings().grenadeDropRate }, new int[] { 0, 1, 2 }))
@@ -647,15 +647,15 @@ public class TutorialManager : MatchManager
                             Gun.Type type = Util.WeightedChoice(new float[] { ServerSideSettings.CurrentSettings().smgDropRate, ServerSideSettings.CurrentSettings().shotgunDropRate, ServerSideSettings.CurrentSettings().rifleDropRate }, new Gun.Type[] { Gun.Type.SMG, Gun.Type.SHOTGUN, Gun.Type.RIFLE });
                             AmmoPickup newAmmo = AmmoPickup.Create(type);
                             //drop a random amount of ammo in a random location
-                            newAmmo.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f)), out normPos) + Vector3.up * .5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)));
+                            newAmmo.Drop(Arena.Current().NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f)), out normPos) + Vector3.up * .5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)));
                             break;
                         case 1:
                             HealthPickup newHealth = HealthPickup.Create();
-                            newHealth.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f)), out normPos) + Vector3.up * .5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)));
+                            newHealth.Drop(Arena.Current().NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f)), out normPos) + Vector3.up * .5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)));
                             break;
                         case 2:
                             GrenadePickup newGrenade = GrenadePickup.Create();
-                            newGrenade.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f)), out normPos) + Vector3.up * .5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)));
+                            newGrenade.Drop(Arena.Current().NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f)), out normPos) + Vector3.up * .5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)));
                             break;
                     }
                     break;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public class Util
+public static class Util
 {
    /// <summary>
    /// Characters in the 78-symbol table shift by half its length. Applying this twice returns the
@@ -43,7 +43,7 @@ public class Util
       return choices[0];
    }
 
-   public static void SetLayerRecursively(GameObject obj, int newLayer)
+   public static void SetLayerRecursively(this GameObject obj, int newLayer)
    {
       if (null == obj) return;
 
@@ -136,7 +136,7 @@ public class Util
    /// <summary>
    /// 11, 12 and 13 (and 111 etc.) take "th". For example, 22 gives "22nd" and 112 gives "112th".
    /// </summary>
-   public static string OrdinalSuffix(int number)
+   public static string OrdinalSuffix(this int number)
    {
       int ones = number % 10;
       int tens = number % 100;

@@ -5,9 +5,9 @@ using UnityEngine.UI;
 /// Twin-thumbstick touch input: a touch starting on the left half of the screen drives movement,
 /// one on the right half drives aiming, and releasing the right stick after dragging queues a shot.
 /// </summary>
-public class InputManager2 : MonoBehaviour
+public class InputManager : MonoBehaviour
 {
-	static InputManager2 inputManager2 = null;
+	static InputManager inputManager2 = null;
 	/// <summary>
 	/// Finger indices owning each stick; -1 means the stick is free, so a second finger on the same
 	/// half is ignored.
@@ -40,7 +40,7 @@ public class InputManager2 : MonoBehaviour
 
 	static bool freeze;
 
-	public static InputManager2 Instance()
+	public static InputManager Instance()
 	{
 		return inputManager2;
 	}

@@ -1,0 +1,81 @@
+// Stand-in for the Unity engine: animators, animations, particle systems and audio as data holders (nothing moves, shows or sounds).
+using System.Collections.Generic;
+
+namespace UnityEngine;
+
+public class Animator : Behaviour {
+	Dictionary<string, object> parameters = new Dictionary<string, object>();
+	// The state the animator is in; Play sets it, and a scene may set it as its clips would.
+	public string stateName = "";
+
+	T Get<T>(string name) => parameters.TryGetValue(name, out object v) && v is T t ? t : default;
+	public void SetTrigger(string name) { parameters[name] = true; }
+	public void ResetTrigger(string name) { parameters[name] = false; }
+	public void SetBool(string name, bool value) { parameters[name] = value; }
+	public bool GetBool(string name) => Get<bool>(name);
+	public void SetInteger(string name, int value) { parameters[name] = value; }
+	public int GetInteger(string name) => Get<int>(name);
+	public void SetFloat(string name, float value) { parameters[name] = value; }
+	public float GetFloat(string name) => Get<float>(name);
+	public void Play(string stateName) { this.stateName = stateName; }
+	public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { name = stateName };
+}
+
+public struct AnimatorStateInfo {
+	internal string name;
+	public bool IsName(string name) => this.name == name;
+}
+
+public class Animation : Behaviour {
+	public bool isPlaying;
+	public string lastPlayed;
+
+	public bool Play() {
+		isPlaying = true;
+		return true;
+	}
+	public bool Play(string animation) {
+		lastPlayed = animation;
+		return Play();
+	}
+}
+
+public class ParticleSystem : Component {
+	public bool isPlaying;
+	internal MinMaxGradient startColor = new MinMaxGradient(Color.white);
+
+	public MainModule main => new MainModule { system = this };
+
+	public void Play() { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) p.isPlaying = true; }
+	public void Stop() { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) p.isPlaying = false; }
+	public void Clear() { }
+
+	public struct MainModule {
+		internal ParticleSystem system;
+		public MinMaxGradient startColor { get => system.startColor; set => system.startColor = value; }
+	}
+
+	public struct MinMaxGradient {
+		public Color color;
+		public MinMaxGradient(Color color) { this.color = color; }
+		public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+	}
+}
+
+public static class AudioListener {
+	public static float volume = 1f;
+}
+
+public class AudioClip : Object { }
+
+public class AudioSource : Behaviour {
+	public AudioClip clip;
+	public float volume = 1f;
+	public bool loop;
+	public bool isPlaying;
+
+	public void Play() { isPlaying = clip != null; }
+	public void Stop() { isPlaying = false; }
+	public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
+	public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) { }
+}
