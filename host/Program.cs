@@ -1,8 +1,86 @@
-// The start: does the engine's part for the game (filled in by the start issue).
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The start: boots the game, then takes typed commands from a file named on the command line or
+// from standard input. send <object> <method> [arg] taps a button wired to that method,
+// wait <seconds> runs the game for that long, show <object> prints its state and texts, quit ends.
 public static class Program
 {
 	public static int Main(string[] args)
 	{
+		Boot.Start(Environment.GetEnvironmentVariable("GAME_PREFS") ?? "playerprefs.json");
+		// Hosts the game's URLs name, pointed at servers on this machine: host=http://127.0.0.1:port,...
+		foreach (string pair in (Environment.GetEnvironmentVariable("GAME_HOST_MAP") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))
+		{
+			WWW.hostMap[pair.Split('=')[0]] = pair.Split('=')[1];
+		}
+		Run(args.Length > 0 ? File.OpenText(args[0]) : Console.In, Console.Out);
 		return 0;
+	}
+
+	public static void Run(TextReader input, TextWriter output)
+	{
+		string line;
+		while ((line = input.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0] == "quit")
+			{
+				if (words.Length > 0) break;
+				continue;
+			}
+			if (words[0] == "wait")
+			{
+				Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+			}
+			else if (words[0] == "send")
+			{
+				GameObject target = GameObject.Find(words[1]);
+				if (target == null)
+				{
+					output.WriteLine(words[1] + ": not found");
+				}
+				else
+				{
+					target.SendMessage(words[2], words.Length > 3 ? Arg(words[3]) : null);
+					Engine.Step();
+				}
+			}
+			else if (words[0] == "show")
+			{
+				Show(words[1], output);
+			}
+			else
+			{
+				output.WriteLine("unknown command: " + line);
+			}
+		}
+		Engine.Quit();
+	}
+
+	static object Arg(string word)
+	{
+		int i;
+		float f;
+		bool b;
+		return bool.TryParse(word, out b) ? b : int.TryParse(word, out i) ? i : float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : (object)word;
+	}
+
+	static void Show(string name, TextWriter output)
+	{
+		Transform found = Array.Find(Resources.FindObjectsOfTypeAll<Transform>(), t => t.name == name);
+		if (found == null)
+		{
+			output.WriteLine(name + ": not found");
+			return;
+		}
+		output.WriteLine(name + ": " + (found.gameObject.activeInHierarchy ? "active" : "inactive"));
+		foreach (Text text in found.GetComponentsInChildren<Text>())
+		{
+			output.WriteLine("  " + text.name + ": " + text.text);
+		}
 	}
 }

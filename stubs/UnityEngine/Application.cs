@@ -44,4 +44,6 @@ public static class Input {
 public static class Resources {
 	public static Object Load(string path) => Engine.Prefab(path);
 	public static T Load<T>(string path) where T : Object => Load(path) as T;
+	// Every scene component of the type, active or not.
+	public static T[] FindObjectsOfTypeAll<T>() where T : Component => Engine.objects.SelectMany(g => g.comps).OfType<T>().ToArray();
 }

@@ -46,6 +46,7 @@ public static class Engine {
 		Physics.Clear();
 		UI.Graphic.dirty.Clear();
 		RenderTexture.active = null;
+		AudioListener.volume = 1f;
 		Application.openedUrls.Clear();
 		PlayerPrefs.prefs = null;
 		onReset?.Invoke();

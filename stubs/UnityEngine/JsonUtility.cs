@@ -61,8 +61,11 @@ public static class JsonUtility {
 
 	public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
 
-	public static object FromJson(string json, Type type) {
-		if (string.IsNullOrWhiteSpace(json)) return null;
+	public static object FromJson(string json, Type type) => string.IsNullOrWhiteSpace(json) ? null : Read(Parse(json), type, null);
+
+	public static void FromJsonOverwrite(string json, object objectToOverwrite) { Read(Parse(json), objectToOverwrite.GetType(), objectToOverwrite); }
+
+	static JsonElement Parse(string json) {
 		JsonDocument doc;
 		try {
 			doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
@@ -70,7 +73,7 @@ public static class JsonUtility {
 			throw new ArgumentException("JSON parse error: " + e.Message);
 		}
 		if (doc.RootElement.ValueKind != JsonValueKind.Object) throw new ArgumentException("JSON must represent an object type.");
-		return Read(doc.RootElement, type, null);
+		return doc.RootElement;
 	}
 
 	// The value of e as type t; into keeps its fields that e does not name.

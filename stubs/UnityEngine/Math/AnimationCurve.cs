@@ -14,6 +14,8 @@ public struct Keyframe {
 public class AnimationCurve {
 	public Keyframe[] keys;
 
+	public AnimationCurve() : this(new Keyframe[0]) { }
+
 	public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
 	public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));

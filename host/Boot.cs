@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.UI;
+using static Scene;
+
+// The engine's part at launch: a fresh world, the project's layers, prefabs and level scenes, then
+// the boot scene with the objects that live for the whole session, and its first frame.
+public static class Boot
+{
+	public static void Start(string prefsPath)
+	{
+		Engine.Reset();
+		PlayerPrefs.path = prefsPath;
+		string[] layers = { "Players", "Pickups", "Walls", "Roof", "AR", "HighScoreSnapshot" };
+		for (int i = 0; i < layers.Length; i++)
+		{
+			Engine.AddLayer(8 + i, layers[i]);
+		}
+		foreach (string level in new[] { "battleMap1", "battleMap2", "battleMap3", "Tutorial", "Empty" })
+		{
+			Engine.RegisterScene(level, () => { });
+		}
+		Engine.Build(() => { NetworkPrefabs(); BootScene(); });
+		Engine.Step();
+	}
+
+	static readonly int[] trophyScores = { 0, 250, 750, 1500, 3000 };
+
+	static void BootScene()
+	{
+		PrefabFactory factory = Factory();
+
+		GameObject game = Obj("GameController");
+		BestScoresUI bestScores = New<BestScoresUI>("BestScores", null, "trophies", Blanks(game, "trophy", trophyScores.Length));
+		Add<GameController>(game, "bestScoresUI", bestScores);
+		Localizer localizer = New<Localizer>("Localizer", null);
+		JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Localizer.json")), localizer);
+		New<ServerSideSettings>("ServerSideSettings", null);
+		New<NetworkManagerTorrinex>("NetworkManager", null);
+		New<TrophiesManager>("TrophiesManager", null, "trophyScoreReq", trophyScores);
+		New<Purchaser>("Purchaser", null);
+		GameObject sound = Obj("SoundManager");
+		Add<SoundManager>(sound, "clips", Array.ConvertAll((GameSound[])Enum.GetValues(typeof(GameSound)), s => new AudioClip { name = s.ToString() }),
+			"musicSource", Loop(sound, "Music"), "staticSource", Loop(sound, "Static"), "windSource", Loop(sound, "Wind"));
+		New<CurrencyUI>("CurrencyUI", null);
+		New<ConfirmationWindow>("ConfirmationWindow", null);
+		New<ConnectionOverlay>("ConnectionOverlay", null);
+		New<DebugWindow>("DebugWindow", null);
+		New<TorrinexTimer>("TorrinexTimer", null);
+		New<MenuArena>("MenuArena", null);
+		Snapshot<ShareSnapshot, SnapshotShareCamera>("ShareSnapshot", "shareSnapshot");
+		Snapshot<HighScoreSnapshot, SnapshotCamera>("HighScoreSnapshot", "highScoreSnapshot");
+
+		GameObject menus = Obj("MenusManager");
+		MenuStart start = Menu<MenuStart>(menus, "Start", MenuType.START);
+		MenuCharacter character = Menu<MenuCharacter>(menus, "Character", MenuType.CHARACTER);
+		MenuMatchOverMP matchOver = Menu<MenuMatchOverMP>(menus, "MatchOver", MenuType.MP_MATCH_OVER);
+		Add<MenusManager>(menus, "menus", new Menu[] { start, character, Menu<MenuJoin>(menus, "Join", MenuType.MP_JOIN), matchOver,
+			Menu<MenuArSetup>(menus, "ArSetup", MenuType.AR_SETUP), Menu<MenuLevelSelectSP>(menus, "LevelSelectSP", MenuType.LEVEL_SELECT_SP),
+			Menu<MenuLevelSelectMP>(menus, "LevelSelectMP", MenuType.LEVEL_SELECT_MP) });
+
+		GameObject prompts = Obj("JoinGamePrompts");
+		Add<JoinGamePromptController>(prompts, "startPrompt", New<JoinGamePrompt>("StartPrompt", prompts),
+			"deathPrompt", New<JoinGamePrompt>("DeathPrompt", prompts, "deathMenu", matchOver), "bottomPrompt", New<JoinGamePrompt>("BottomPrompt", prompts));
+
+		// The start menu's screen and its buttons.
+		GameObject screen = start.menuObj;
+		bestScores.transform.SetParent(screen.transform, false);
+		New<LocalizedString>("ScoreLabel", bestScores.gameObject, "id", "gr_179").gameObject.AddComponent<Text>();
+		New<VersionAndPlayers>("Version", screen, "text", New<Text>("VersionText", screen));
+		New<MenuSwitchButton>("PlayButton", screen, "menuType", MenuType.MP_JOIN);
+		New<MenuSwitchButton>("CharacterButton", screen, "menuType", MenuType.CHARACTER);
+		New<TutBut>("TutorialButton", screen);
+		New<LeaderboardsButton>("LeaderboardsButton", screen);
+		New<WatchAgainMenu>("WatchAgainMenu", screen);
+		New<RateUsPrompt>("RateUsPrompt", screen, "appStoreLinkAnd", "https://play.google.com/store/apps/details?id=com.example.gunsroyale");
+		Animation[] toggles = Blanks<Animation>(screen, "toggle", 4);
+		Set(start, "onlineToggleAnim", toggles[0]);
+		Set(start, "soundToggleAnim", toggles[1]);
+		Set(start, "aimAssistToggleAnim", toggles[2]);
+		Set(start, "inviteToggleAnim", toggles[3]);
+		New<SettingsMenu>("SettingsMenu", screen, "soundToggleAnim", toggles[1], "aimAssistToggleAnim", toggles[2], "inviteToggleAnim", toggles[3]);
+		Set(start, "bestScoresUI", bestScores.gameObject);
+		Set(start, "rewardBox", New<RewardBox>("RewardBox", screen, "startMenuUI", start));
+		UpgradeBar upgrades = New<UpgradeBar>("UpgradeBar", screen, "price", new[] { 10, 20, 40, 80, 160 });
+		foreach (string stars in new[] { "speedStars", "armorStars", "ammoStars", "coinsStars" })
+		{
+			Set(upgrades, stars + "1", Blanks<Image>(upgrades.gameObject, stars + "1_", 5));
+			Set(upgrades, stars + "2", Blanks<Image>(upgrades.gameObject, stars + "2_", 5));
+		}
+		Set(start, "upgrader", upgrades);
+
+		// The character menu: the wardrobe by type, the prize crate, the way back.
+		GameObject wardrobe = character.menuObj;
+		foreach (Clothing.Type type in new[] { Clothing.Type.HAT, Clothing.Type.MASK, Clothing.Type.SHIRT, Clothing.Type.PANTS, Clothing.Type.SHOES })
+		{
+			ClothingPanel panel = New<ClothingPanel>(type + "Panel", wardrobe, "type", type);
+			New<RemoveButton>("RemoveButton", panel.gameObject);
+			foreach (string id in factory.ClothingIds(type))
+			{
+				New<ClothingPanelEntry>(id, panel.gameObject, "clothingId", id);
+			}
+		}
+		LootBoxMenuController lootBox = New<LootBoxMenuController>("LootBox", wardrobe);
+		Set(character, "lootBox", lootBox);
+		New<PrizePanel>("PrizePanel", wardrobe);
+		MenuSwitchButton back = New<MenuSwitchButton>("BackButton", wardrobe, "menuType", MenuType.START);
+		back.gameObject.AddComponent<Button>().onClick.AddListener(back.OnClick);
+		back.gameObject.AddComponent<BackButton>();
+
+		// The results: trophy art for each trophy, the prize crate, and the way home.
+		GameObject results = matchOver.menuObj;
+		foreach (string art in new[] { "trophies", "trophyTitles", "topBands", "midBands", "bottomBands" })
+		{
+			Set(matchOver, art, Blanks(results, art, trophyScores.Length));
+		}
+		Set(matchOver, "lootBox", lootBox);
+		Set(matchOver, "prizePanel", New<PrizePanel>("MatchPrizePanel", results));
+		New<MenuSwitchButton>("HomeButton", results, "menuType", MenuType.START, "leaveMatch", true);
+
+		foreach (Transform t in Resources.FindObjectsOfTypeAll<Transform>())
+		{
+			if (t.parent == null)
+			{
+				Fill(t.gameObject);
+			}
+		}
+	}
+
+	// The objects PUN makes by name in a match: players, bots, pickups, grenades and bullets.
+	static void NetworkPrefabs()
+	{
+		int players = LayerMask.NameToLayer("Players");
+		Prefab("Prefabs/NetworkedPlayer", Player<NetworkedPlayer>(players).gameObject);
+		AIPlayer bot = Player<AIPlayer>(players);
+		Add<NavMeshAgent>(bot.gameObject, "enabled", false);
+		Add<AIController>(bot.gameObject, "aiPlayer", bot, "targetMask", (LayerMask)(1 << players), "pickupsMask", (LayerMask)(1 << (players + 1)), "enabled", false);
+		Prefab("Prefabs/AIPlayer", bot.gameObject);
+		Pickup<GunPickup>();
+		Pickup<AmmoPickup>();
+		Pickup<HealthPickup>();
+		Pickup<ClothingPickup>();
+		Pickup<CratePickup>();
+		Pickup<GrenadePickup>();
+		GameObject grenade = Obj("Grenade");
+		Add<PhotonView>(grenade);
+		Add<SphereCollider>(grenade, "radius", 0.2f);
+		Add<Grenade>(grenade, "rigidbody", Add<Rigidbody>(grenade), "damageRadius", 4f, "minDamage", 0.1f, "maxDamage", 0.6f, "damageFalloffCurve", AnimationCurve.Linear(0f, 1f, 1f, 0f));
+		Prefab("Prefabs/Grenade", grenade);
+		GameObject bullet = Obj("NetworkedProjectile");
+		Add<PhotonView>(bullet);
+		Add<Rigidbody>(bullet, "useGravity", false);
+		Add<NetworkedProjectile>(bullet, "sphereCollider", Add<SphereCollider>(bullet, "isTrigger", true, "enabled", false, "radius", 0.1f), "speed", 20f);
+		Prefab("Prefabs/NetworkedProjectile", bullet);
+	}
+
+	static T Player<T>(int layer) where T : NetworkedPlayer
+	{
+		GameObject player = Obj(typeof(T).Name);
+		player.layer = layer;
+		Add<PhotonView>(player);
+		Add<SphereCollider>(player, "center", Vector3.up, "radius", 0.5f);
+		return Add<T>(player);
+	}
+
+	static void Pickup<T>() where T : WorldPickup
+	{
+		GameObject pickup = Obj(typeof(T).Name);
+		pickup.layer = LayerMask.NameToLayer("Pickups");
+		Add<PhotonView>(pickup);
+		Add<SphereCollider>(pickup, "isTrigger", true, "radius", 1f);
+		Add<T>(pickup, "model", Obj("Model", pickup));
+		Prefab("Prefabs/" + pickup.name, pickup);
+	}
+
+	static T Menu<T>(GameObject menus, string name, MenuType type) where T : Menu
+	{
+		return New<T>(name + "Menu", menus, "menuType", type, "menuObj", Obj(name + "Screen", menus, false));
+	}
+
+	static AudioSource Loop(GameObject parent, string name)
+	{
+		return New<AudioSource>(name, parent, "clip", new AudioClip { name = name }, "loop", true);
+	}
+
+	// A snapshot maker and its camera, which renders into the render texture the maker reads.
+	static void Snapshot<T, C>(string name, string back) where T : ShareSnapshot where C : Component
+	{
+		GameObject root = Obj(name);
+		RenderTexture texture = new RenderTexture(256, 256, 0);
+		GameObject lens = Obj(name + "Camera", root);
+		T snapshot = Add<T>(root, "camera", Add<Camera>(lens, "targetTexture", texture), "snapshotRenderTexture", texture,
+			"rankPlaqueImages", Blanks(root, "plaque", 3));
+		Add<C>(lens, back, snapshot);
+	}
+
+	// The art the factory hands out: clothing, the starter heads, the two bodies and a gun per type.
+	static PrefabFactory Factory()
+	{
+		List<Clothing> clothing = new List<Clothing>();
+		foreach (string id in new[] { "clothing_shirt_001", "clothing_shirt_01", "clothing_pants_00", "clothing_pants_01", "clothing_hat_00",
+			"clothing_mask_00", "clothing_shoes_00", "clothing_backpack_00", "clothing_helmet_00", "clothing_vest_00", "clothing_legarmor_00" })
+		{
+			Clothing.Type type = id.Contains("shirt") ? Clothing.Type.SHIRT : id.Contains("pants") ? Clothing.Type.PANTS : id.Contains("hat") ? Clothing.Type.HAT
+				: id.Contains("mask") ? Clothing.Type.MASK : id.Contains("shoes") ? Clothing.Type.SHOES : id.Contains("backpack") ? Clothing.Type.BACKPACK
+				: id.Contains("helmet") ? Clothing.Type.HEAD_ARMOR : id.Contains("vest") ? Clothing.Type.BODY_ARMOR : Clothing.Type.LEG_ARMOR;
+			clothing.Add(Add<Clothing>(Obj(id), "id", id, "type", type));
+			Prefab("Clothing/" + id, clothing[clothing.Count - 1].gameObject);
+		}
+		List<Head> heads = new List<Head>();
+		foreach (string id in new[] { "male_head_00", "male_head_01", "male_head_02", "male_head_03", "female_head_00", "female_head_01", "female_head_02", "female_head_03" })
+		{
+			heads.Add(Add<Head>(Obj(id), "id", id, "male", id.StartsWith("male")));
+			Prefab("Heads/" + id, heads[heads.Count - 1].gameObject);
+		}
+		GameObject[] guns = new GameObject[5];
+		for (int i = 0; i < guns.Length; i++)
+		{
+			guns[i] = Obj(((Gun.Type)i).ToString());
+			Add<Gun>(guns[i], "fireEffect", New<FireEffect>("Muzzle", guns[i]));
+			Prefab("Guns/" + guns[i].name, guns[i]);
+		}
+		return New<PrefabFactory>("PrefabFactory", null, "clothingPrefabs", clothing, "headPrefabs", heads,
+			"maleBody", Body("MaleBody"), "femaleBody", Body("FemaleBody"), "gunPrefabs", guns);
+	}
+
+	static Body Body(string name)
+	{
+		GameObject body = Obj(name);
+		GameObject pivot = Obj("AimUpPivot", body);
+		Obj("HeadBone", pivot);
+		Obj("HandBone", pivot);
+		Obj("Model", body).AddComponent<Animator>();
+		Body b = body.AddComponent<Body>();
+		Prefab("Bodies/" + name, body);
+		return b;
+	}
+}
