@@ -201,12 +201,11 @@ public static class Boot
 	static PrefabFactory Factory()
 	{
 		List<Clothing> clothing = new List<Clothing>();
-		foreach (string id in new[] { "clothing_shirt_001", "clothing_shirt_01", "clothing_pants_00", "clothing_pants_01", "clothing_hat_00",
-			"clothing_mask_00", "clothing_shoes_00", "clothing_backpack_00", "clothing_helmet_00", "clothing_vest_00", "clothing_legarmor_00" })
+		foreach ((string id, Clothing.Type type) in new[] { ("clothing_shirt_001", Clothing.Type.SHIRT), ("clothing_shirt_01", Clothing.Type.SHIRT),
+			("clothing_pants_00", Clothing.Type.PANTS), ("clothing_pants_01", Clothing.Type.PANTS), ("clothing_hat_00", Clothing.Type.HAT),
+			("clothing_mask_00", Clothing.Type.MASK), ("clothing_shoes_00", Clothing.Type.SHOES), ("clothing_backpack_00", Clothing.Type.BACKPACK),
+			("clothing_helmet_00", Clothing.Type.HEAD_ARMOR), ("clothing_vest_00", Clothing.Type.BODY_ARMOR), ("clothing_legarmor_00", Clothing.Type.LEG_ARMOR) })
 		{
-			Clothing.Type type = id.Contains("shirt") ? Clothing.Type.SHIRT : id.Contains("pants") ? Clothing.Type.PANTS : id.Contains("hat") ? Clothing.Type.HAT
-				: id.Contains("mask") ? Clothing.Type.MASK : id.Contains("shoes") ? Clothing.Type.SHOES : id.Contains("backpack") ? Clothing.Type.BACKPACK
-				: id.Contains("helmet") ? Clothing.Type.HEAD_ARMOR : id.Contains("vest") ? Clothing.Type.BODY_ARMOR : Clothing.Type.LEG_ARMOR;
 			clothing.Add(Add<Clothing>(Obj(id), "id", id, "type", type));
 			Prefab("Clothing/" + id, clothing[clothing.Count - 1].gameObject);
 		}

@@ -27,10 +27,13 @@ public static class Program
 		while ((line = input.ReadLine()) != null)
 		{
 			string[] words = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
-			if (words.Length == 0 || words[0] == "quit")
+			if (words.Length == 0)
 			{
-				if (words.Length > 0) break;
 				continue;
+			}
+			if (words[0] == "quit")
+			{
+				break;
 			}
 			if (words[0] == "wait")
 			{

@@ -122,8 +122,11 @@ public static class Physics {
 
 	static Collider[] Colliders() => Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.comps).OfType<Collider>().Where(c => c.enabled).ToArray();
 
-	static Collider[] Query(Shape s, int layerMask, QueryTriggerInteraction q) =>
-		Colliders().Where(c => (layerMask & 1 << c.gameObject.layer) != 0 && !(c.isTrigger && q == QueryTriggerInteraction.Ignore) && s.Overlaps(c.shape)).ToArray();
+	// The enabled colliders in the layer mask, triggers left out when the query ignores them.
+	static IEnumerable<Collider> Colliders(int layerMask, QueryTriggerInteraction q) =>
+		Colliders().Where(c => (layerMask & 1 << c.gameObject.layer) != 0 && !(c.isTrigger && q == QueryTriggerInteraction.Ignore));
+
+	static Collider[] Query(Shape s, int layerMask, QueryTriggerInteraction q) => Colliders(layerMask, q).Where(c => s.Overlaps(c.shape)).ToArray();
 
 	public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
 		Query(new Shape { center = position, radius = radius, sphere = true }, layerMask, queryTriggerInteraction);
@@ -140,8 +143,7 @@ public static class Physics {
 	public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
 		hitInfo = new RaycastHit { distance = float.PositiveInfinity };
 		Vector3 dir = direction.normalized;
-		foreach (Collider c in Colliders()) {
-			if ((layerMask & 1 << c.gameObject.layer) == 0 || c.isTrigger && queryTriggerInteraction == QueryTriggerInteraction.Ignore) continue;
+		foreach (Collider c in Colliders(layerMask, queryTriggerInteraction)) {
 			float d = c.shape.Ray(origin, dir);
 			if (d >= 0f && d <= maxDistance && d < hitInfo.distance) hitInfo = new RaycastHit { point = origin + dir * d, distance = d, collider = c };
 		}
