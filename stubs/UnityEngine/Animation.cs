@@ -1,4 +1,6 @@
 // Stand-in for the Unity engine: animators, animations, particle systems and audio as data holders (nothing moves, shows or sounds).
+// An animator plays the clips its scene gives it: a trigger or Play enters a clip's state, and after the clip's length its
+// events go out by SendMessage to its object and it returns to its idle state.
 using System.Collections.Generic;
 
 namespace UnityEngine;
@@ -7,9 +9,37 @@ public class Animator : Behaviour {
 	Dictionary<string, object> parameters = new Dictionary<string, object>();
 	// The state the animator is in; Play sets it, and a scene may set it as its clips would.
 	public string stateName = "";
+	public string idleState = "";
+	public List<AnimationClip> clips = new List<AnimationClip>();
+	AnimationClip playing;
+	double end;
+
+	// A clip of the scene's, entered by its trigger or by Play(name), calling its events when it ends.
+	public Animator Clip(string name, float length, string trigger, params string[] events) {
+		clips.Add(new AnimationClip { name = name, length = length, trigger = trigger, events = events });
+		return this;
+	}
+
+	void Enter(AnimationClip clip) {
+		if (clip == null) return;
+		stateName = clip.name;
+		playing = clip;
+		end = Time.t + clip.length;
+	}
+
+	internal void Tick() {
+		if (playing == null || Time.t < end) return;
+		AnimationClip clip = playing;
+		playing = null;
+		stateName = idleState;
+		if (isActiveAndEnabled) foreach (string e in clip.events) go.SendMessage(e, null, SendMessageOptions.DontRequireReceiver);
+	}
 
 	T Get<T>(string name) => parameters.TryGetValue(name, out object v) && v is T t ? t : default;
-	public void SetTrigger(string name) { parameters[name] = true; }
+	public void SetTrigger(string name) {
+		parameters[name] = true;
+		Enter(clips.Find(c => c.trigger == name));
+	}
 	public void ResetTrigger(string name) { parameters[name] = false; }
 	public void SetBool(string name, bool value) { parameters[name] = value; }
 	public bool GetBool(string name) => Get<bool>(name);
@@ -17,8 +47,17 @@ public class Animator : Behaviour {
 	public int GetInteger(string name) => Get<int>(name);
 	public void SetFloat(string name, float value) { parameters[name] = value; }
 	public float GetFloat(string name) => Get<float>(name);
-	public void Play(string stateName) { this.stateName = stateName; }
+	public void Play(string stateName) {
+		this.stateName = stateName;
+		Enter(clips.Find(c => c.name == stateName));
+	}
 	public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { name = stateName };
+}
+
+public class AnimationClip : Object {
+	public float length;
+	public string trigger;
+	public string[] events;
 }
 
 public struct AnimatorStateInfo {

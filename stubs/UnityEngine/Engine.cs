@@ -85,6 +85,7 @@ public static class Engine {
 		foreach (MonoBehaviour b in Behaviours()) if (b.on && !b.started) { b.started = true; Call(b, "Start"); }
 		foreach (MonoBehaviour b in Behaviours()) if (b.on && b.started) Call(b, "Update");
 		RunCoroutines(false);
+		foreach (Animator a in objects.SelectMany(g => g.comps).OfType<Animator>().ToArray()) a.Tick();
 		foreach (MonoBehaviour b in Behaviours()) if (b.on && b.started) Call(b, "LateUpdate");
 		RunCoroutines(true);
 		UI.Graphic.Rebuild();
