@@ -19,7 +19,11 @@ public static class Boot
 		{
 			Engine.AddLayer(8 + i, layers[i]);
 		}
-		foreach (string level in new[] { "battleMap1", "battleMap2", "battleMap3", "Tutorial", "Empty" })
+		foreach (string level in new[] { "battleMap1", "battleMap2", "battleMap3" })
+		{
+			Engine.RegisterScene(level, Level.BattleMap);
+		}
+		foreach (string level in new[] { "Tutorial", "Empty" })
 		{
 			Engine.RegisterScene(level, () => { });
 		}
@@ -76,6 +80,7 @@ public static class Boot
 		New<TutBut>("TutorialButton", screen);
 		New<LeaderboardsButton>("LeaderboardsButton", screen);
 		New<WatchAgainMenu>("WatchAgainMenu", screen);
+		New<ShowMenuArena>("ShowMenuArena", screen);
 		New<RateUsPrompt>("RateUsPrompt", screen, "appStoreLinkAnd", "https://play.google.com/store/apps/details?id=com.example.gunsroyale");
 		Animation[] toggles = Blanks<Animation>(screen, "toggle", 4);
 		Set(start, "onlineToggleAnim", toggles[0]);
@@ -118,6 +123,12 @@ public static class Boot
 			Set(matchOver, art, Blanks(results, art, trophyScores.Length));
 		}
 		Set(matchOver, "lootBox", lootBox);
+		// The results wait for a new trophy to be shown before they pay; the picture button comes after.
+		Set(matchOver, "dmAnimator", Add<Animator>(matchOver.gameObject).Clip("NoTrophy", 1.5f, "NoTrophy", "ShowPictureButton")
+			.Clip("GetTrophy", 3f, "GetTrophy", "DoResultsMenu", "ResultsSound", "ShowPictureButton"));
+		Set(matchOver, "rankValueText", New<Text>("RankValue", results));
+		Set(matchOver, "scoreValueText", New<Text>("ScoreValue", results));
+		Set(matchOver, "coinsValueText", New<Text>("CoinsValue", results));
 		Set(matchOver, "prizePanel", New<PrizePanel>("MatchPrizePanel", results));
 		New<MenuSwitchButton>("HomeButton", results, "menuType", MenuType.START, "leaveMatch", true);
 
@@ -230,8 +241,8 @@ public static class Boot
 	{
 		GameObject body = Obj(name);
 		GameObject pivot = Obj("AimUpPivot", body);
-		Obj("HeadBone", pivot);
-		Obj("HandBone", pivot);
+		Obj("HeadBone", pivot).transform.localPosition = Vector3.up * 1.6f;
+		Obj("HandBone", pivot).transform.localPosition = new Vector3(0.3f, 1f, 0.3f);
 		Obj("Model", body).AddComponent<Animator>();
 		Body b = body.AddComponent<Body>();
 		Prefab("Bodies/" + name, body);

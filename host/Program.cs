@@ -80,10 +80,18 @@ public static class Program
 			output.WriteLine(name + ": not found");
 			return;
 		}
-		output.WriteLine(name + ": " + (found.gameObject.activeInHierarchy ? "active" : "inactive"));
+		int count = Array.FindAll(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == name).Length;
+		output.WriteLine(name + ": " + (found.gameObject.activeInHierarchy ? "active" : "inactive") + (count > 1 ? " (" + count + ")" : ""));
 		foreach (Text text in found.GetComponentsInChildren<Text>())
 		{
 			output.WriteLine("  " + text.name + ": " + text.text);
+		}
+		foreach (Image bar in found.GetComponentsInChildren<Image>())
+		{
+			if (bar.fillAmount < 1f)
+			{
+				output.WriteLine("  " + bar.name + ": " + Mathf.RoundToInt(bar.fillAmount * 100f) + "%");
+			}
 		}
 	}
 }

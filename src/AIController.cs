@@ -1115,6 +1115,7 @@ public class AIController : SimpleFSM
 
 		if(wl == null)
 		{
+			state = centerState;
 			yield break;
 		}
 
@@ -1122,6 +1123,7 @@ public class AIController : SimpleFSM
 
 		if(wanderTarget == null)
 		{
+			state = centerState;
 			yield break;
 		}
 

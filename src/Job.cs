@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// A coroutine run on a hidden runner kept across scenes, so it outlives the object that made it.
-/// Kill stops it before its next step.
+/// It starts on the next frame, after its creator has returned; Kill stops it before its next step.
 /// </summary>
 public class Job {
 	private class Runner : MonoBehaviour {
@@ -28,6 +28,7 @@ public class Job {
 	}
 
 	private IEnumerator Run(IEnumerator routine) {
+		yield return null;
 		while (!killed && routine.MoveNext()) {
 			yield return routine.Current;
 		}

@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The shrinking zone. Phase i waits zoneStartTimes[i] while the next safe zone shows, then moves
 /// and shrinks the wall from zoneRadii[i] onto it over zoneShrinkTimes[i]; outside the wall a
-/// player loses zoneDamages[i] of its health per second. The master picks each safe zone.
+/// player loses zoneDamages[i] of its health per second. The master picks each safe zone. The
+/// phases run to the last radius; a shorter array repeats its last value.
 /// </summary>
 public class PlayAreaWall : Photon.MonoBehaviour {
 	public static Vector3 playZoneCenter;
@@ -73,7 +74,7 @@ public class PlayAreaWall : Photon.MonoBehaviour {
 		}
 		ServerSideSettings.Settings settings = ServerSideSettings.CurrentSettings();
 		float[] radii = settings.zoneRadii;
-		int phases = Mathf.Min(settings.zoneShrinkTimes.Length, settings.zoneStartTimes.Length, radii.Length - 1);
+		int phases = radii.Length - 1;
 		playZoneRadius = radii[0];
 		SetSafeZone(playZoneCenter, playZoneRadius);
 		ShowWall(true);
@@ -88,7 +89,7 @@ public class PlayAreaWall : Photon.MonoBehaviour {
 			}
 			MiniMap.Instance().ShowSafeZone();
 			MiniMap.Instance().ShowTime();
-			float shrinkTime = Time.time + settings.zoneStartTimes[i];
+			float shrinkTime = Time.time + settings.zoneStartTimes[Mathf.Min(i, settings.zoneStartTimes.Length - 1)];
 			while (Time.time < shrinkTime) {
 				int secondsLeft = Mathf.CeilToInt(shrinkTime - Time.time);
 				MiniMap.Instance().UpdateTime(secondsLeft / 60, secondsLeft % 60);
@@ -98,7 +99,7 @@ public class PlayAreaWall : Photon.MonoBehaviour {
 			Vector3 fromCenter = playZoneCenter;
 			float fromRadius = playZoneRadius;
 			float nextMapUpdate = 0f;
-			for (float t = 0f; t < 1f; t += Time.deltaTime / settings.zoneShrinkTimes[i]) {
+			for (float t = 0f; t < 1f; t += Time.deltaTime / settings.zoneShrinkTimes[Mathf.Min(i, settings.zoneShrinkTimes.Length - 1)]) {
 				playZoneCenter = Vector3.Lerp(fromCenter, safeZoneCenter, t);
 				playZoneRadius = Mathf.Lerp(fromRadius, safeZoneRadius, t);
 				// the minimap follows once a second

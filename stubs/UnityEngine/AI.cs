@@ -1,4 +1,7 @@
-// Stand-in for the Unity engine: navigation with the whole world walkable (agents walk straight to their destination).
+// Stand-in for the Unity engine: navigation over the walkable ground, the tops of the box colliders on static objects
+// (what a scene bakes); NavMesh.Raycast finds nothing in the way and agents walk straight along the ground.
+using System.Linq;
+
 namespace UnityEngine.AI;
 
 public struct NavMeshHit {
@@ -6,9 +9,21 @@ public struct NavMeshHit {
 }
 
 public static class NavMesh {
+	// The nearest point on the ground within maxDistance.
 	public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask) {
 		hit = new NavMeshHit { position = sourcePosition };
-		return true;
+		float best = float.PositiveInfinity;
+		foreach (BoxCollider ground in Physics.Colliders().OfType<BoxCollider>().Where(c => c.gameObject.isStatic)) {
+			Shape s = ground.shape;
+			Vector3 p = new Vector3(Mathf.Clamp(sourcePosition.x, s.center.x - s.half.x, s.center.x + s.half.x), s.center.y + s.half.y,
+				Mathf.Clamp(sourcePosition.z, s.center.z - s.half.z, s.center.z + s.half.z));
+			float d = Vector3.Distance(p, sourcePosition);
+			if (d <= maxDistance && d < best) {
+				best = d;
+				hit.position = p;
+			}
+		}
+		return best < float.PositiveInfinity;
 	}
 
 	public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int areaMask) {
@@ -29,7 +44,7 @@ public class NavMeshAgent : Behaviour {
 	public float remainingDistance => hasTarget ? Vector3.Distance(transform.position, target) : 0f;
 
 	public bool SetDestination(Vector3 target) {
-		this.target = target;
+		this.target = NavMesh.SamplePosition(target, out NavMeshHit hit, Mathf.Infinity, -1) ? hit.position : target;
 		hasTarget = true;
 		return true;
 	}
@@ -44,7 +59,8 @@ public class NavMeshAgent : Behaviour {
 	internal void Move(float dt) {
 		if (!enabled) return;
 		Vector3 from = transform.position;
-		transform.position = hasTarget && !isStopped ? Vector3.MoveTowards(from, target, speed * dt) : from;
+		Vector3 to = hasTarget && !isStopped ? Vector3.MoveTowards(from, target, speed * dt) : from;
+		transform.position = NavMesh.SamplePosition(to, out NavMeshHit hit, Mathf.Infinity, -1) ? hit.position : to;
 		velocity = dt > 0f ? (transform.position - from) / dt : Vector3.zero;
 	}
 }

@@ -10,6 +10,7 @@ public sealed class GameObject : Object {
 	internal bool self = true, asset, kept;
 	public int layer;
 	public string tag = "Untagged";
+	public bool isStatic;
 
 	public GameObject() : this("New Game Object") { }
 	public GameObject(string name) {

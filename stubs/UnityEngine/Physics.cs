@@ -120,7 +120,7 @@ public static class Physics {
 		touching.Clear();
 	}
 
-	static Collider[] Colliders() => Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.comps).OfType<Collider>().Where(c => c.enabled).ToArray();
+	internal static Collider[] Colliders() => Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.comps).OfType<Collider>().Where(c => c.enabled).ToArray();
 
 	// The enabled colliders in the layer mask, triggers left out when the query ignores them.
 	static IEnumerable<Collider> Colliders(int layerMask, QueryTriggerInteraction q) =>

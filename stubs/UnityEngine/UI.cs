@@ -48,6 +48,11 @@ namespace UnityEngine.UI {
 	public class Button : MonoBehaviour {
 		public bool interactable = true;
 		public UnityEvent onClick = new UnityEvent();
+
+		// A tap on the button.
+		public void OnPointerClick(EventSystems.PointerEventData eventData) {
+			if (interactable && isActiveAndEnabled) onClick.Invoke();
+		}
 	}
 
 	public class Slider : MonoBehaviour {
