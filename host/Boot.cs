@@ -92,6 +92,11 @@ public static class Boot
 			Set(upgrades, stars + "2", Blanks<Image>(upgrades.gameObject, stars + "2_", 5));
 		}
 		Set(start, "upgrader", upgrades);
+		// The cross-promo widget the start menu plays, and the button that shows the icon it fetches.
+		Animation crossPromo = New<Animation>("CrossPromo", screen);
+		Set(start, "crossPromoAnim", crossPromo);
+		PromoButton promo = New<PromoButton>("PromoButton", crossPromo.gameObject, "widget", crossPromo.gameObject);
+		promo.objectToTexture = New<MeshRenderer>("PromoIcon", promo.gameObject, "sharedMaterial", new Material()).gameObject;
 
 		// The character menu: the wardrobe by type, the prize crate, the way back.
 		GameObject wardrobe = character.menuObj;

@@ -6,17 +6,18 @@ using UnityEngine.UI;
 
 // The start: boots the game, then takes typed commands from a file named on the command line or
 // from standard input. send <object> <method> [arg] taps a button wired to that method,
-// wait <seconds> runs the game for that long, show <object> prints its state and texts, quit ends.
+// wait <seconds> runs the game for that long, show <object> prints its state, texts and renderers
+// (show room: the room joined), quit ends.
 public static class Program
 {
 	public static int Main(string[] args)
 	{
-		Boot.Start(Environment.GetEnvironmentVariable("GAME_PREFS") ?? "playerprefs.json");
 		// Hosts the game's URLs name, pointed at servers on this machine: host=http://127.0.0.1:port,...
 		foreach (string pair in (Environment.GetEnvironmentVariable("GAME_HOST_MAP") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))
 		{
 			WWW.hostMap[pair.Split('=')[0]] = pair.Split('=')[1];
 		}
+		Boot.Start(Environment.GetEnvironmentVariable("GAME_PREFS") ?? "playerprefs.json");
 		Run(args.Length > 0 ? File.OpenText(args[0]) : Console.In, Console.Out);
 		return 0;
 	}
@@ -48,8 +49,13 @@ public static class Program
 				}
 				else
 				{
+					int opened = Application.openedUrls.Count;
 					target.SendMessage(words[2], words.Length > 3 ? Arg(words[3]) : null);
 					Engine.Step();
+					for (int i = opened; i < Application.openedUrls.Count; i++)
+					{
+						output.WriteLine("opened " + Application.openedUrls[i]);
+					}
 				}
 			}
 			else if (words[0] == "show")
@@ -74,6 +80,12 @@ public static class Program
 
 	static void Show(string name, TextWriter output)
 	{
+		if (name == "room")
+		{
+			Room room = PhotonNetwork.room;
+			output.WriteLine(room == null ? "room: none" : "room: version " + PhotonNetwork.gameVersion + ", max players " + room.MaxPlayers + ", settings " + room.customProperties["settings"]);
+			return;
+		}
 		Transform found = Array.Find(Resources.FindObjectsOfTypeAll<Transform>(), t => t.name == name);
 		if (found == null)
 		{
@@ -84,6 +96,10 @@ public static class Program
 		foreach (Text text in found.GetComponentsInChildren<Text>())
 		{
 			output.WriteLine("  " + text.name + ": " + text.text);
+		}
+		foreach (Renderer renderer in found.GetComponentsInChildren<Renderer>())
+		{
+			output.WriteLine("  " + renderer.name + ": " + (renderer.enabled ? "shown" : "hidden"));
 		}
 	}
 }

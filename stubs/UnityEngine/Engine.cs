@@ -78,6 +78,7 @@ public static class Engine {
 		Time.frameCount++;
 		Time.ut += deltaTime;
 		Time.t += Time.deltaTime;
+		WWW.Settle(Time.ut);
 		Input.up = keys;
 		keys = new HashSet<KeyCode>();
 		Physics.Simulate();

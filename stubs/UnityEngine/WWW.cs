@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: WWW downloads over HttpClient; hosts other than this machine go through WWW.hostMap or fail as offline.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -12,9 +13,12 @@ namespace UnityEngine;
 public class WWW : IDisposable {
 	public static Dictionary<string, string> hostMap = new Dictionary<string, string>();
 	static readonly HttpClient client = new HttpClient();
+	static readonly List<WWW> pending = new List<WWW>();
 
 	readonly CancellationTokenSource cancel = new CancellationTokenSource();
 	Task task;
+	double started;
+	readonly Stopwatch clock = Stopwatch.StartNew();
 	byte[] data;
 	string failure;
 	Dictionary<string, string> headers = new Dictionary<string, string>();
@@ -51,6 +55,18 @@ public class WWW : IDisposable {
 				request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 			}
 		task = Fetch(request);
+		started = Time.ut;
+		pending.Add(this);
+	}
+
+	// Each frame, once the game clock reads `now`: holds it until every pending request is done or has had as much real time as game time
+	// since it began, so an answer lands within the game time it took.
+	internal static void Settle(double now) {
+		foreach (WWW w in pending.ToArray()) {
+			TimeSpan left = TimeSpan.FromSeconds(now - w.started) - w.clock.Elapsed;
+			if (left > TimeSpan.Zero) w.task.Wait(left);
+			if (w.isDone) pending.Remove(w);
+		}
 	}
 
 	async Task Fetch(HttpRequestMessage request) {
