@@ -75,14 +75,23 @@ public static class Boot
 		New<MenuSwitchButton>("CharacterButton", screen, "menuType", MenuType.CHARACTER);
 		New<TutBut>("TutorialButton", screen);
 		New<LeaderboardsButton>("LeaderboardsButton", screen);
-		New<WatchAgainMenu>("WatchAgainMenu", screen);
+		WatchAgainMenu watchAgain = New<WatchAgainMenu>("WatchAgainMenu", screen);
+		GameObject freeGems = Obj("FreeGemsButton", screen);
+		Set(start, "freeGemsButton", freeGems);
+		Set(watchAgain, "freeGemsButtons", new[] { freeGems });
+		Set(watchAgain, "frames", Blanks(watchAgain.gameObject, "frame", 3));
 		New<RateUsPrompt>("RateUsPrompt", screen, "appStoreLinkAnd", "https://play.google.com/store/apps/details?id=com.example.gunsroyale");
 		Animation[] toggles = Blanks<Animation>(screen, "toggle", 4);
 		Set(start, "onlineToggleAnim", toggles[0]);
 		Set(start, "soundToggleAnim", toggles[1]);
 		Set(start, "aimAssistToggleAnim", toggles[2]);
 		Set(start, "inviteToggleAnim", toggles[3]);
-		New<SettingsMenu>("SettingsMenu", screen, "soundToggleAnim", toggles[1], "aimAssistToggleAnim", toggles[2], "inviteToggleAnim", toggles[3]);
+		SettingsMenu settings = New<SettingsMenu>("SettingsMenu", screen, "soundToggleAnim", toggles[1], "aimAssistToggleAnim", toggles[2], "inviteToggleAnim", toggles[3]);
+		Button restore = New<Button>("RestoreButton", settings.gameObject);
+		restore.onClick.AddListener(settings.RestorePurchases);
+		restore.onClick.AddListener(() => Purchaser.Instance().RestorePurchases());
+		// The intro ends in DoStartStuff.
+		Set(start, "menuAnim", Add<Animator>(start.gameObject).Clip("StartMenuIntro", 1f, "Reset", "DoStartStuff"));
 		Set(start, "bestScoresUI", bestScores.gameObject);
 		Set(start, "rewardBox", New<RewardBox>("RewardBox", screen, "startMenuUI", start));
 		UpgradeBar upgrades = New<UpgradeBar>("UpgradeBar", screen, "price", new[] { 10, 20, 40, 80, 160 });
@@ -104,6 +113,14 @@ public static class Boot
 				New<ClothingPanelEntry>(id, panel.gameObject, "clothingId", id);
 			}
 		}
+		// The prizes for following the game or sharing it: a button on each entry opens the page, or the share sheet.
+		SocialPrize social = New<SocialPrize>("SocialPrize", wardrobe, "idFacebook", "example", "urlTwitter", "https://twitter.com/example", "urlYoutube", "https://www.youtube.com/example");
+		Prize(wardrobe, "HATPanel/clothing_hat_01", "FacebookButton", social.OpenFacebook);
+		Prize(wardrobe, "MASKPanel/clothing_mask_01", "TwitterButton", social.OpenTwitter);
+		Prize(wardrobe, "SHOESPanel/clothing_shoes_01", "YoutubeButton", social.OpenYoutube);
+		Prize(wardrobe, "HATPanel/clothing_hat_02", "RateUsButton", social.OpenRateUs);
+		Button share = Prize(wardrobe, "MASKPanel/clothing_mask_02", "ShareButton", e => ShareSnapshot.Instance().Share(e));
+		share.onClick.AddListener(share.gameObject.AddComponent<ShareButton>().Share);
 		LootBoxMenuController lootBox = New<LootBoxMenuController>("LootBox", wardrobe);
 		Set(character, "lootBox", lootBox);
 		New<PrizePanel>("PrizePanel", wardrobe);
@@ -176,6 +193,15 @@ public static class Boot
 		Prefab("Prefabs/" + pickup.name, pickup);
 	}
 
+	// A button on a wardrobe entry that calls its prize's call with the entry.
+	static Button Prize(GameObject wardrobe, string path, string name, Action<ClothingPanelEntry> call)
+	{
+		ClothingPanelEntry entry = wardrobe.transform.Find(path).GetComponent<ClothingPanelEntry>();
+		Button button = New<Button>(name, entry.gameObject);
+		button.onClick.AddListener(() => call(entry));
+		return button;
+	}
+
 	static T Menu<T>(GameObject menus, string name, MenuType type) where T : Menu
 	{
 		return New<T>(name + "Menu", menus, "menuType", type, "menuObj", Obj(name + "Screen", menus, false));
@@ -204,7 +230,8 @@ public static class Boot
 		foreach ((string id, Clothing.Type type) in new[] { ("clothing_shirt_001", Clothing.Type.SHIRT), ("clothing_shirt_01", Clothing.Type.SHIRT),
 			("clothing_pants_00", Clothing.Type.PANTS), ("clothing_pants_01", Clothing.Type.PANTS), ("clothing_hat_00", Clothing.Type.HAT),
 			("clothing_mask_00", Clothing.Type.MASK), ("clothing_shoes_00", Clothing.Type.SHOES), ("clothing_backpack_00", Clothing.Type.BACKPACK),
-			("clothing_helmet_00", Clothing.Type.HEAD_ARMOR), ("clothing_vest_00", Clothing.Type.BODY_ARMOR), ("clothing_legarmor_00", Clothing.Type.LEG_ARMOR) })
+			("clothing_helmet_00", Clothing.Type.HEAD_ARMOR), ("clothing_vest_00", Clothing.Type.BODY_ARMOR), ("clothing_legarmor_00", Clothing.Type.LEG_ARMOR),
+			("clothing_hat_01", Clothing.Type.HAT), ("clothing_hat_02", Clothing.Type.HAT), ("clothing_mask_01", Clothing.Type.MASK), ("clothing_mask_02", Clothing.Type.MASK), ("clothing_shoes_01", Clothing.Type.SHOES) })
 		{
 			clothing.Add(Add<Clothing>(Obj(id), "id", id, "type", type));
 			Prefab("Clothing/" + id, clothing[clothing.Count - 1].gameObject);

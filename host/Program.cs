@@ -6,6 +6,7 @@ using UnityEngine.UI;
 
 // The start: boots the game, then takes typed commands from a file named on the command line or
 // from standard input. send <object> <method> [arg] taps a button wired to that method,
+// press <object> presses the button on it, pause / resume leave the app and come back to it,
 // wait <seconds> runs the game for that long, show <object> prints its state and texts, quit ends.
 public static class Program
 {
@@ -51,6 +52,24 @@ public static class Program
 					target.SendMessage(words[2], words.Length > 3 ? Arg(words[3]) : null);
 					Engine.Step();
 				}
+			}
+			else if (words[0] == "press")
+			{
+				Button button = GameObject.Find(words[1])?.GetComponent<Button>();
+				if (button == null)
+				{
+					output.WriteLine(words[1] + ": no button");
+				}
+				else
+				{
+					button.onClick.Invoke();
+					Engine.Step();
+				}
+			}
+			else if (words[0] == "pause" || words[0] == "resume")
+			{
+				Engine.Pause(words[0] == "pause");
+				Engine.Step();
 			}
 			else if (words[0] == "show")
 			{

@@ -432,8 +432,8 @@ public class MenuMatchOverMP : Menu {
 		ConfirmationWindow.Instance ().Open (Localizer.String ("gr_77", false, "20"));
 		getCoinsText.text = "+" + 20;
 		dmAnimator.SetTrigger ("GetCoins");
-		// The check adds 20 to numCoins again, depending on whether the payout has already landed.
-		if (GameController.numCoins + 20 >= 100) {
+		// The reward has landed in numCoins by now.
+		if (GameController.numCoins >= 100) {
 			StartCoroutine (OfferLootCrate ());
 		}
 	}
@@ -482,7 +482,7 @@ public class MenuMatchOverMP : Menu {
 		getCoinsText.text = "+" + prizeCoinsValue;
 		PlayerPrefs.SetInt ("numPrizesGiven", numPrizes + 1);
 		dmAnimator.SetTrigger ("GetCoins");
-		if (GameController.numCoins + prizeCoinsValue >= 100) {
+		if (GameController.numCoins >= 100) {
 			StartCoroutine (OfferLootCrate ());
 		}
 	}
@@ -490,8 +490,10 @@ public class MenuMatchOverMP : Menu {
 	IEnumerator OfferLootCrate() {
 		yield return new WaitForSeconds (1.8f);
 		lootBoxButton.SetActive (true);
-		// On the first match the home button appears six seconds after the crate offer.
+		// On the first match the menu tutorial starts, and the home button appears six seconds
+		// after the crate offer.
 		if (GameController.matchesRun == 1) {
+			GameController.IncrementMenuTutorialStatus ();
 			yield return new WaitForSeconds (6f);
 			singleHomeButton.SetActive (true);
 		}

@@ -305,11 +305,11 @@ public class MenuStart : Menu
     //Upgrade notification related
     public void CheckSpendNotification()
     {
-        // The cheapest gem upgrade is the price at the lowest of the four levels; a level at or
-        // past the price array length throws.
+        // The cheapest gem upgrade is the price at the lowest of the four levels; with all four at
+        // the top level (5) none is left to buy.
         int levelIndex = Mathf.Min(new int[] { GameController.speedLevel, GameController.ammoLevel, GameController.armorLevel, GameController.coinMultLevel });
-        int gemPrice = upgrader.price[levelIndex];
-        Debug.Log(upgrader.price[levelIndex] );
+        int gemPrice = levelIndex == 5 ? int.MaxValue : upgrader.price[levelIndex];
+        Debug.Log(gemPrice);
         // Coins are compared with a fixed 100; the count reads 1 when either currency is enough
         // and 2 when both are.
         if (GameController.numCoins >= 100 || GameController.numGems >= gemPrice)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The prize crate: for 100 coins it unlocks a random locked clothing item and shows it. With
-/// nothing left to unlock it costs nothing.
+/// nothing left to unlock, or fewer than 100 coins, it does nothing.
 /// </summary>
 public class PrizePanel : MonoBehaviour {
 	[SerializeField] private GameObject panel;
@@ -17,7 +17,7 @@ public class PrizePanel : MonoBehaviour {
 		foreach (string id in PrefabFactory.Instance().ClothingIds())
 			if (!string.IsNullOrEmpty(id) && !Clothing.IsIdUnlocked(id))
 				locked.Add(id);
-		if (locked.Count == 0)
+		if (locked.Count == 0 || GameController.numCoins < price)
 			return;
 
 		GameController.GetCoins(-price);
