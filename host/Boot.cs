@@ -63,8 +63,8 @@ public static class Boot
 			Menu<MenuLevelSelectMP>(menus, "LevelSelectMP", MenuType.LEVEL_SELECT_MP) });
 
 		GameObject prompts = Obj("JoinGamePrompts");
-		Add<JoinGamePromptController>(prompts, "startPrompt", New<JoinGamePrompt>("StartPrompt", prompts),
-			"deathPrompt", New<JoinGamePrompt>("DeathPrompt", prompts, "deathMenu", matchOver), "bottomPrompt", New<JoinGamePrompt>("BottomPrompt", prompts));
+		Add<JoinGamePromptController>(prompts, "startPrompt", Prompt("StartPrompt", prompts, "SideMessage"),
+			"deathPrompt", Prompt("DeathPrompt", prompts, "SideMessage", "deathMenu", matchOver), "bottomPrompt", Prompt("BottomPrompt", prompts, "BottomMessage"));
 
 		// The start menu's screen and its buttons.
 		GameObject screen = start.menuObj;
@@ -82,7 +82,11 @@ public static class Boot
 		Set(start, "soundToggleAnim", toggles[1]);
 		Set(start, "aimAssistToggleAnim", toggles[2]);
 		Set(start, "inviteToggleAnim", toggles[3]);
-		New<SettingsMenu>("SettingsMenu", screen, "soundToggleAnim", toggles[1], "aimAssistToggleAnim", toggles[2], "inviteToggleAnim", toggles[3]);
+		GameObject settings = Obj("SettingsBG", screen, false);
+		New<SettingsMenu>("SettingsMenu", screen, "settingsBG", settings, "soundToggleAnim", toggles[1], "aimAssistToggleAnim", toggles[2], "inviteToggleAnim", toggles[3]);
+		Add<MotionSmoothing>(New<Slider>("MotionSmoothing", settings, "value", 0.1f).gameObject);
+		New<OnlineMode>("OnlineMode", settings).gameObject.SetActive(false);
+		New<OfflineMode>("OfflineMode", settings).gameObject.SetActive(false);
 		Set(start, "bestScoresUI", bestScores.gameObject);
 		Set(start, "rewardBox", New<RewardBox>("RewardBox", screen, "startMenuUI", start));
 		UpgradeBar upgrades = New<UpgradeBar>("UpgradeBar", screen, "price", new[] { 10, 20, 40, 80, 160 });
@@ -174,6 +178,16 @@ public static class Boot
 		Add<SphereCollider>(pickup, "isTrigger", true, "radius", 1f);
 		Add<T>(pickup, "model", Obj("Model", pickup));
 		Prefab("Prefabs/" + pickup.name, pickup);
+	}
+
+	// A join prompt slides on with NewGame and holds until Reset slides it off, whose end calls End.
+	static JoinGamePrompt Prompt(string name, GameObject parent, string message, params object[] values)
+	{
+		JoinGamePrompt prompt = New<JoinGamePrompt>(name, parent, values);
+		Animator animator = Add<Animator>(prompt.gameObject).Clip(message + "_SlideOn", float.PositiveInfinity, "NewGame")
+			.Clip(message + "_SlideOff", 0.5f, "Reset", "End").Clip(message + "_Clear", 0.2f, "QuickClear");
+		Set(prompt, "animator", animator);
+		return prompt;
 	}
 
 	static T Menu<T>(GameObject menus, string name, MenuType type) where T : Menu

@@ -11,12 +11,12 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		Boot.Start(Environment.GetEnvironmentVariable("GAME_PREFS") ?? "playerprefs.json");
 		// Hosts the game's URLs name, pointed at servers on this machine: host=http://127.0.0.1:port,...
 		foreach (string pair in (Environment.GetEnvironmentVariable("GAME_HOST_MAP") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))
 		{
 			WWW.hostMap[pair.Split('=')[0]] = pair.Split('=')[1];
 		}
+		Boot.Start(Environment.GetEnvironmentVariable("GAME_PREFS") ?? "playerprefs.json");
 		Run(args.Length > 0 ? File.OpenText(args[0]) : Console.In, Console.Out);
 		return 0;
 	}
@@ -55,6 +55,10 @@ public static class Program
 			else if (words[0] == "show")
 			{
 				Show(words[1], output);
+			}
+			else if (words[0] == "cloud")
+			{
+				Cloud.Run(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries), output);
 			}
 			else
 			{

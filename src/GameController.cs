@@ -515,6 +515,7 @@ public class GameController : MonoBehaviour
     {
       PlayerPrefs.SetString("playerName", RandomName());
     }
+    PhotonNetwork.playerName = PlayerPrefs.GetString("playerName");
 
     disableAr = true;
     DebugWindow.PrintMessage("NOT on iOS", Color.red);

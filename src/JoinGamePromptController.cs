@@ -114,7 +114,6 @@ public class JoinGamePromptController : Photon.PunBehaviour
 			return;
 
 		Prompt(info);
-		prompting = true;
 	}
 
 	void Prompt(PromptInfo promptInfo)
@@ -129,6 +128,7 @@ public class JoinGamePromptController : Photon.PunBehaviour
 				return;
 		}
 	
+		prompting = true;
 		switch(displayMode)
 		{
 			case DisplayMode.START:

@@ -847,7 +847,7 @@ public class MatchManager : Photon.PunBehaviour {
 		}
 		if (PhotonNetwork.isMasterClient) {
 			// add this player to the scoreboard
-			photonView.RPC("UpdateMatchScoreboard", PhotonTargets.All, (int)ScoreboardOp.UpdateScores, newPlayer, 0, 0, 0, 0);
+			photonView.RPC("UpdateMatchScoreboard", PhotonTargets.All, (int)ScoreboardOp.UpdateScores, newPlayer, -1, 0, 0, 0);
 		}
 		PhotonNetwork.SendOutgoingCommands();
 

@@ -383,7 +383,7 @@ public class NetworkManagerTorrinex : Photon.PunBehaviour {
 		PhotonNetwork.LeaveRoom ();
 		MenusManager.Instance ().OpenMenu (MenuType.START);
 		if (codeAndMsg != null && codeAndMsg.Length > 0) {
-			ConnectionOverlay.Instance().ShowJoinFailPrompt ((int)codeAndMsg[0]);
+			ConnectionOverlay.Instance().ShowJoinFailPrompt ((short)codeAndMsg[0]);
 		} else {
 			ConnectionOverlay.Instance().ShowJoinFailPrompt (-1);
 		}

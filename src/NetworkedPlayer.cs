@@ -94,6 +94,43 @@ public class NetworkedPlayer : Photon.PunBehaviour
 		return position;
 	}
 
+	// The owner sends where its player stands and faces. A remote copy takes the first state at once,
+	// then eases toward each one received over MotionSmoothing.value seconds (0: at once).
+	private bool initialized;
+	private Vector3 syncedPosition;
+	private Quaternion syncedRotation;
+
+	protected void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
+	{
+		if (stream.isWriting)
+		{
+			stream.SendNext(transform.position);
+			stream.SendNext(transform.rotation);
+		}
+		else
+		{
+			syncedPosition = (Vector3)stream.ReceiveNext();
+			syncedRotation = (Quaternion)stream.ReceiveNext();
+			if (!initialized)
+			{
+				transform.position = syncedPosition;
+				transform.rotation = syncedRotation;
+				initialized = true;
+			}
+		}
+	}
+
+	void LateUpdate()
+	{
+		if (photonView.isMine || !initialized)
+		{
+			return;
+		}
+		float t = Time.deltaTime / Mathf.Max(MotionSmoothing.value, Time.deltaTime);
+		transform.position = Vector3.Lerp(transform.position, syncedPosition, t);
+		transform.rotation = Quaternion.Slerp(transform.rotation, syncedRotation, t);
+	}
+
 	public int AiPhotonViewId()
 	{
 		return this is AIPlayer ? photonView.viewID : -1;

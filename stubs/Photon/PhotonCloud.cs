@@ -6,6 +6,7 @@ using UnityEngine;
 public static class PhotonCloud {
 	public static bool reachable;
 	public static int countOfPlayers, ping;
+	static int lastRemoteId;
 	internal static List<Room> rooms = new List<Room>();
 
 	static PhotonCloud() {
@@ -15,7 +16,7 @@ public static class PhotonCloud {
 
 	static void Reset() {
 		reachable = true;
-		countOfPlayers = ping = 0;
+		countOfPlayers = ping = lastRemoteId = 0;
 		rooms.Clear();
 	}
 
@@ -51,5 +52,25 @@ public static class PhotonCloud {
 		rooms.Add(room);
 		room.Refresh();
 		return room.listing;
+	}
+
+	// An object a remote player makes with PhotonNetwork.Instantiate: its copy here, owned by that player.
+	public static GameObject Instantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation) {
+		return PhotonNetwork.Spawn(prefabName, position, rotation, null, owner.ID, ref lastRemoteId);
+	}
+
+	// A state the owner of a view writes, read by the view's copy here on the next frame.
+	public static void SendState(PhotonView view, params object[] state) {
+		PhotonNetwork.Post(() => {
+			if (view == null)
+				return;
+			foreach (MonoBehaviour behaviour in view.GetComponents<MonoBehaviour>()) {
+				PhotonStream stream = new PhotonStream();
+				foreach (object value in state)
+					stream.SendNext(value);
+				foreach (System.Reflection.MethodInfo m in PhotonNetwork.Methods(behaviour.GetType(), "OnPhotonSerializeView"))
+					PhotonNetwork.Call(m, behaviour, new object[] { stream, new PhotonMessageInfo() });
+			}
+		});
 	}
 }

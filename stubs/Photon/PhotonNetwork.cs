@@ -144,6 +144,10 @@ public static class PhotonNetwork {
 
 	public static void CreateRoom(string roomName, RoomOptions roomOptions, object typedLobby) {
 		Op(() => {
+			if (!offline && roomName != null && PhotonCloud.rooms.Exists(k => k.Name == roomName)) {
+				Send("OnPhotonCreateRoomFailed", (object)new object[] { (short)32766, "A game with the specified id already exist." });
+				return;
+			}
 			Room r = new Room(roomName, roomOptions, !offline);
 			if (!offline)
 				PhotonCloud.rooms.Add(r);
@@ -240,7 +244,7 @@ public static class PhotonNetwork {
 	}
 
 	// The prefab's views carry the new ids while it is cloned, so the clone has them when it wakes.
-	static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, object[] data, int owner, ref int last) {
+	internal static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, object[] data, int owner, ref int last) {
 		GameObject prefab = Engine.Prefab(prefabName);
 		PhotonView[] prefabViews = prefab.GetComponentsInChildren<PhotonView>(true);
 		foreach (PhotonView view in prefabViews) {
