@@ -67,8 +67,8 @@ public static class Boot
 			Menu<MenuLevelSelectMP>(menus, "LevelSelectMP", MenuType.LEVEL_SELECT_MP) });
 
 		GameObject prompts = Obj("JoinGamePrompts");
-		Add<JoinGamePromptController>(prompts, "startPrompt", New<JoinGamePrompt>("StartPrompt", prompts),
-			"deathPrompt", New<JoinGamePrompt>("DeathPrompt", prompts, "deathMenu", matchOver), "bottomPrompt", New<JoinGamePrompt>("BottomPrompt", prompts));
+		Add<JoinGamePromptController>(prompts, "startPrompt", Prompt("StartPrompt", prompts, "SideMessage"),
+			"deathPrompt", Prompt("DeathPrompt", prompts, "SideMessage", "deathMenu", matchOver), "bottomPrompt", Prompt("BottomPrompt", prompts, "BottomMessage"));
 
 		// The start menu's screen and its buttons.
 		GameObject screen = start.menuObj;
@@ -91,7 +91,11 @@ public static class Boot
 		Set(start, "soundToggleAnim", toggles[1]);
 		Set(start, "aimAssistToggleAnim", toggles[2]);
 		Set(start, "inviteToggleAnim", toggles[3]);
-		SettingsMenu settings = New<SettingsMenu>("SettingsMenu", screen, "soundToggleAnim", toggles[1], "aimAssistToggleAnim", toggles[2], "inviteToggleAnim", toggles[3]);
+		GameObject settingsBG = Obj("SettingsBG", screen, false);
+		SettingsMenu settings = New<SettingsMenu>("SettingsMenu", screen, "settingsBG", settingsBG, "soundToggleAnim", toggles[1], "aimAssistToggleAnim", toggles[2], "inviteToggleAnim", toggles[3]);
+		Add<MotionSmoothing>(New<Slider>("MotionSmoothing", settingsBG, "value", 0.1f).gameObject);
+		New<OnlineMode>("OnlineMode", settingsBG).gameObject.SetActive(false);
+		New<OfflineMode>("OfflineMode", settingsBG).gameObject.SetActive(false);
 		Button restore = New<Button>("RestoreButton", settings.gameObject);
 		restore.onClick.AddListener(settings.RestorePurchases);
 		restore.onClick.AddListener(() => Purchaser.Instance().RestorePurchases());
@@ -216,6 +220,16 @@ public static class Boot
 		Button button = New<Button>(name, entry.gameObject);
 		button.onClick.AddListener(() => call(entry));
 		return button;
+	}
+
+	// A join prompt slides on with NewGame and holds until Reset slides it off, whose end calls End.
+	static JoinGamePrompt Prompt(string name, GameObject parent, string message, params object[] values)
+	{
+		JoinGamePrompt prompt = New<JoinGamePrompt>(name, parent, values);
+		Animator animator = Add<Animator>(prompt.gameObject).Clip(message + "_SlideOn", float.PositiveInfinity, "NewGame")
+			.Clip(message + "_SlideOff", 0.5f, "Reset", "End").Clip(message + "_Clear", 0.2f, "QuickClear");
+		Set(prompt, "animator", animator);
+		return prompt;
 	}
 
 	static T Menu<T>(GameObject menus, string name, MenuType type) where T : Menu

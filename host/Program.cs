@@ -81,6 +81,10 @@ public static class Program
 			{
 				Show(words[1], output);
 			}
+			else if (words[0] == "cloud")
+			{
+				Cloud.Run(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries), output);
+			}
 			else
 			{
 				output.WriteLine("unknown command: " + line);
