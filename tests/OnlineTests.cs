@@ -66,4 +66,14 @@ public class OnlineTests
 		Assert.Equal("32766", GameObject.Find("ConnectionOverlay/joinFailText").GetComponent<Text>().text);
 		Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
 	}
+
+	[Fact]
+	public void APlayerWhoJoinsAMatchIsOnTheScoreboardAndInTheCounts()
+	{
+		BootInLobby();
+		Program.Run(new StringReader("send PlayButton OnClick\nwait 2\ncloud join Dave\nwait 0.5\n"), TextWriter.Null);
+
+		Assert.Contains(MatchManager.Instance().ScoresList(), e => e.name == "Dave");
+		Assert.Equal("2", GameObject.Find("NumPlayers").GetComponent<Text>().text);
+	}
 }
