@@ -14,10 +14,18 @@ public static class Boot
 	{
 		Engine.Reset();
 		PlayerPrefs.path = prefsPath;
-		string[] layers = { "Players", "Pickups", "Walls", "Roof", "AR", "HighScoreSnapshot" };
+		string[] layers = { "Players", "Pickups", "Walls", "Roof", "AR", "HighScoreSnapshot", "Bullets" };
 		for (int i = 0; i < layers.Length; i++)
 		{
 			Engine.AddLayer(8 + i, layers[i]);
+		}
+		// Bullets meet players and walls only.
+		for (int i = 0; i < 32; i++)
+		{
+			if (i != 8 && i != 10)
+			{
+				Physics.IgnoreLayerCollision(14, i);
+			}
 		}
 		foreach (string level in new[] { "battleMap1", "battleMap2", "battleMap3" })
 		{
@@ -188,6 +196,7 @@ public static class Boot
 		Add<Grenade>(grenade, "rigidbody", Add<Rigidbody>(grenade), "damageRadius", 4f, "minDamage", 0.1f, "maxDamage", 0.6f, "damageFalloffCurve", AnimationCurve.Linear(0f, 1f, 1f, 0f));
 		Prefab("Prefabs/Grenade", grenade);
 		GameObject bullet = Obj("NetworkedProjectile");
+		bullet.layer = LayerMask.NameToLayer("Bullets");
 		Add<PhotonView>(bullet);
 		Add<Rigidbody>(bullet, "useGravity", false);
 		Add<NetworkedProjectile>(bullet, "sphereCollider", Add<SphereCollider>(bullet, "isTrigger", true, "enabled", false, "radius", 0.1f), "speed", 20f);
@@ -209,7 +218,7 @@ public static class Boot
 		pickup.layer = LayerMask.NameToLayer("Pickups");
 		Add<PhotonView>(pickup);
 		Add<SphereCollider>(pickup, "isTrigger", true, "radius", 1f);
-		Add<T>(pickup, "model", Obj("Model", pickup));
+		Add<T>(pickup, "model", Obj("Model", pickup), "groundMask", (LayerMask)1);
 		Prefab("Prefabs/" + pickup.name, pickup);
 	}
 

@@ -91,7 +91,8 @@ public static class Level
 			GameObject fill = Obj("SelectionFill", compare);
 			Add<Animator>(Obj("RadialFill", fill));
 			Add<Animator>(compare).Clip("Press", 0.5f, "Press", "SelectComparedWeapon");
-			Add<WeaponComparisonButton>(compare, "selectionFill", fill);
+			WeaponComparisonButton comparison = Add<WeaponComparisonButton>(compare, "selectionFill", fill);
+			Add<Button>(compare).onClick.AddListener(comparison.OnPress);
 			Set(guns[i], "compareButton", compare);
 			Add<Button>(Obj(gunNames[i] + "Button", ui)).onClick.AddListener(() => UIManager.Instance().GunButtonPressed(type));
 		}
@@ -107,13 +108,13 @@ public static class Level
 		List<object> values = new List<object> { "gameplayUI", ui, "startPanel", start, "startProgressBar", New<Image>("Countdown", start), "progressCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f), "playerCountRemaining", New<Text>("PlayersRemaining", ui),
 			"screenCover", Add<CanvasGroup>(Obj("ScreenCover", canvas)), "healthText", New<Text>("HealthText", ui), "grenadeText", New<Text>("GrenadeText", ui),
 			"pistolSlot", guns[0], "smgSlot", guns[1], "shotgunSlot", guns[2], "rifleSlot", guns[3],
-			"healthSlot", New<HealthSlot>("HealthSlot", ui), "grenadeSlot", New<GrenadeSlot>("GrenadeSlot", ui),
+			"healthSlot", Pressed(New<HealthSlot>("HealthSlot", ui)), "grenadeSlot", Pressed(New<GrenadeSlot>("GrenadeSlot", ui)),
 			"deathMessageQueue", Add<DeathMessageQueue>(feed, "killReportProto", report.GetComponent<KillReport>()),
 			"messageQueue", Add<MessageQueue>(messages, "animator", messageAnimator, "text", New<Text>("MessageText", messages)) };
 		foreach (string slot in new[] { "headSlot", "faceSlot", "bodySlot", "legSlot", "footSlot", "backpackSlot" })
 		{
 			values.Add(slot);
-			values.Add(New<ClothingSlot>(slot, ui));
+			values.Add(Pressed(New<ClothingSlot>(slot, ui)));
 		}
 		Add<UIManager>(root, values.ToArray());
 		Fill(root);
@@ -131,5 +132,12 @@ public static class Level
 			"uv_right", right.transform, "uv_forward", forward.transform, "minimapImage", New<MinimapImage>("MinimapImage", map), "timerText", New<Text>("ZoneTimer", map));
 		Fill(map);
 		return canvas;
+	}
+
+	// A HUD slot with a button wired to its OnPress.
+	static T Pressed<T>(T slot) where T : MonoBehaviour
+	{
+		Add<Button>(slot.gameObject).onClick.AddListener(() => slot.SendMessage("OnPress"));
+		return slot;
 	}
 }

@@ -18,6 +18,10 @@ public static class Program
 		{
 			WWW.hostMap[pair.Split('=')[0]] = pair.Split('=')[1];
 		}
+		if (Environment.GetEnvironmentVariable("GAME_SEED") != null)
+		{
+			UnityEngine.Random.InitState(int.Parse(Environment.GetEnvironmentVariable("GAME_SEED")));
+		}
 		Boot.Start(Environment.GetEnvironmentVariable("GAME_PREFS") ?? "playerprefs.json");
 		Run(args.Length > 0 ? File.OpenText(args[0]) : Console.In, Console.Out);
 		return 0;
@@ -72,6 +76,10 @@ public static class Program
 					Engine.Step();
 				}
 			}
+			else if (words[0] == "touch")
+			{
+				Touch(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries));
+			}
 			else if (words[0] == "pause" || words[0] == "resume")
 			{
 				Engine.Pause(words[0] == "pause");
@@ -91,6 +99,26 @@ public static class Program
 			}
 		}
 		Engine.Quit();
+	}
+
+	// touch down|move|up <finger> <x> <y>: a finger at a screen position (pixels from the bottom left).
+	static void Touch(string[] words)
+	{
+		int finger = int.Parse(words[2]);
+		Vector2 position = new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture));
+		if (words[1] == "down")
+		{
+			EasyTouch.TouchStart(finger, position);
+		}
+		else if (words[1] == "move")
+		{
+			EasyTouch.TouchMove(finger, position);
+		}
+		else
+		{
+			EasyTouch.TouchEnd(finger, position);
+		}
+		Engine.Step();
 	}
 
 	static object Arg(string word)

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The HUD slot of one armour type: the worn item's rarity, and a marker while the player stands on
-/// an item of this type.
+/// an item of this type, which a press takes.
 /// </summary>
 public class ClothingSlot : MonoBehaviour {
 	[SerializeField] private GameObject[] rarityFrames;
@@ -13,7 +13,15 @@ public class ClothingSlot : MonoBehaviour {
 			rarityFrames[i].SetActive(i == (int)descriptor.rarity);
 	}
 
+	private ClothingPickup comparison;
+
 	public void SetComparison(ClothingPickup pickup) {
+		comparison = pickup;
 		compareMarker.SetActive(pickup != null);
+	}
+
+	public void OnPress() {
+		if (comparison != null)
+			NetworkedPlayer.myPlayer.RequestPickup(comparison);
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 using KillType = KillParams.KillType;
 
@@ -154,7 +155,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
 	public Gun.GunDescriptor[] GunDescriptors()
 	{
-		return System.Array.ConvertAll(guns, g => g != null ? g.descriptor : null);
+		return System.Array.ConvertAll(guns, g => g != null ? g.descriptor : null).Take((int)Gun.Type.FISTS).ToArray();
 	}
 
 	public Clothing.ClothingComboDescriptor[] ClothingDescriptors()
@@ -509,6 +510,8 @@ public class NetworkedPlayer : Photon.PunBehaviour
 		AmmoPickup pickup = Pickup<AmmoPickup>(pickupViewId);
 		int t = (int)pickup.ammoType;
 		bool full = ammo[t] >= Capacity(t);
+		// A refused pile stays in the world.
+		pickup.isHidden = !full;
 		ammo[t] = Mathf.Min(ammo[t] + pickup.amount, Capacity(t));
 		if (this == myPlayer)
 		{

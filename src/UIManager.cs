@@ -403,6 +403,18 @@ public class UIManager : Photon.PunBehaviour
    		}
 	}
 
+	public void HealthButtonPressed() {
+		if (NetworkedPlayer.myPlayer != null) {
+			NetworkedPlayer.myPlayer.UseHealth();
+		}
+	}
+
+	public void GrenadeButtonPressed() {
+		if (NetworkedPlayer.myPlayer != null) {
+			NetworkedPlayer.myPlayer.ThrowGrenade();
+		}
+	}
+
 	// -- Weapon stuff -- //
 	public void DidGetWeapon(Gun.GunDescriptor withDescriptor, bool alreadyCarrying, bool equip) {
 		switch (withDescriptor.type) {

@@ -65,7 +65,8 @@ public abstract class WorldPickup : Photon.PunBehaviour
 			DeregisterWithPlayer(player);
 	}
 
-	// Master only: gives an available pickup to the picker and hides it for everyone.
+	// Master only: gives an available pickup to the picker and hides it for everyone (the give may
+	// show it again).
 	protected void GiveTo(int pickerId, string giveRpc)
 	{
 		if (!PhotonNetwork.isMasterClient || (isHidden && crateId == -1))
@@ -73,9 +74,9 @@ public abstract class WorldPickup : Photon.PunBehaviour
 		PhotonView p = PhotonView.Find(pickerId);
 		if (p != null && p.GetComponent<NetworkedPlayer>() != null)
 		{
-			p.RPC(giveRpc, PhotonTargets.All, photonView.viewID);
 			isHidden = true;
 			Uncrate();
+			p.RPC(giveRpc, PhotonTargets.All, photonView.viewID);
 		}
 	}
 

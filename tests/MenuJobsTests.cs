@@ -9,6 +9,7 @@ public class MenuJobsTests
 	{
 		string prefs = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 		global::Boot.Start(prefs);
+		MenuMatchOverMP.coinsCollected = 0; // as a fresh launch has it, whatever a match before left
 		Engine.Run(1.5f);
 		return prefs;
 	}
@@ -47,6 +48,7 @@ public class MenuJobsTests
 		Run("quit\n");
 
 		global::Boot.Start(prefs);
+		MenuMatchOverMP.coinsCollected = 0; // as a fresh launch has it, whatever a match before left
 		Engine.Run(1.5f);
 
 		Assert.Equal("1", GameObject.Find("notificationCount").GetComponent<Text>().text);

@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine: physics as plain geometry (sphere and box colliders, bodies moved by their velocity, overlap and ray queries, trigger and collision messages).
+// Layers meet as the project's layer collision settings say; a body's solid sphere stops at the surface of solid boxes without a body (no bounce).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -114,10 +115,45 @@ public static class Physics {
 	public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 	static HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
 	static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+	static HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
 	internal static void Clear() {
 		ignored.Clear();
 		touching.Clear();
+		ignoredLayers.Clear();
+	}
+
+	public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
+		if (ignore) {
+			ignoredLayers.Add((layer1, layer2));
+			ignoredLayers.Add((layer2, layer1));
+		} else {
+			ignoredLayers.Remove((layer1, layer2));
+			ignoredLayers.Remove((layer2, layer1));
+		}
+	}
+
+	static bool Meet(Collider a, Collider b) => !ignored.Contains((a, b)) && !ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer));
+
+	// Pushes the sphere out of the box along the shallowest way and takes away the velocity into it.
+	static void Stop(Rigidbody r, SphereCollider c, Shape box) {
+		Shape s = c.shape;
+		Quaternion inv = Quaternion.Inverse(box.rotation);
+		Vector3 p = inv * (s.center - box.center);
+		Vector3 q = new Vector3(Mathf.Clamp(p.x, -box.half.x, box.half.x), Mathf.Clamp(p.y, -box.half.y, box.half.y), Mathf.Clamp(p.z, -box.half.z, box.half.z));
+		Vector3 n;
+		float depth;
+		if (p != q) {
+			n = (p - q).normalized;
+			depth = s.radius - (p - q).magnitude;
+		} else {
+			Vector3 gap = box.half - new Vector3(Math.Abs(p.x), Math.Abs(p.y), Math.Abs(p.z));
+			n = gap.y <= gap.x && gap.y <= gap.z ? new Vector3(0f, Math.Sign(p.y) >= 0 ? 1f : -1f, 0f) : gap.x <= gap.z ? new Vector3(Math.Sign(p.x) >= 0 ? 1f : -1f, 0f, 0f) : new Vector3(0f, 0f, Math.Sign(p.z) >= 0 ? 1f : -1f);
+			depth = s.radius + Vector3.Dot(gap, new Vector3(Math.Abs(n.x), Math.Abs(n.y), Math.Abs(n.z)));
+		}
+		n = box.rotation * n;
+		r.transform.position += n * (depth - 1e-4f);
+		r.velocity -= n * Math.Min(0f, Vector3.Dot(r.velocity, n));
 	}
 
 	internal static Collider[] Colliders() => Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.comps).OfType<Collider>().Where(c => c.enabled).ToArray();
@@ -171,6 +207,13 @@ public static class Physics {
 			}
 			foreach (AI.NavMeshAgent a in g.comps.OfType<AI.NavMeshAgent>()) a.Move(dt);
 		}
+		Collider[] solid = Colliders().Where(c => !c.isTrigger).ToArray();
+		foreach (SphereCollider c in solid.OfType<SphereCollider>()) {
+			Rigidbody r = c.attachedRigidbody;
+			if (r == null || r.isKinematic) continue;
+			foreach (BoxCollider b in solid.OfType<BoxCollider>())
+				if (b.attachedRigidbody == null && Meet(c, b) && c.shape.Overlaps(b.shape)) Stop(r, c, b.shape);
+		}
 		Collider[] all = Colliders().OrderBy(c => c.GetInstanceID()).ToArray();
 		Shape[] shapes = all.Select(c => c.shape).ToArray();
 		Rigidbody[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
@@ -179,7 +222,7 @@ public static class Physics {
 			for (int j = i + 1; j < all.Length; j++) {
 				Collider a = all[i], b = all[j];
 				bool oneBody = a.gameObject == b.gameObject || bodies[i] != null && bodies[i] == bodies[j];
-				if (!oneBody && !ignored.Contains((a, b)) && shapes[i].Overlaps(shapes[j])) now.Add((a, b));
+				if (!oneBody && Meet(a, b) && shapes[i].Overlaps(shapes[j])) now.Add((a, b));
 			}
 		foreach ((Collider a, Collider b) in now) {
 			if (touching.Contains((a, b))) continue;
