@@ -266,10 +266,14 @@ public static class Boot
 			clothing.Add(Add<Clothing>(Obj(id), "id", id, "type", type));
 			Prefab("Clothing/" + id, clothing[clothing.Count - 1].gameObject);
 		}
+		// Each head with its skin colour; its skin parts and the body's take that colour.
+		Color light = new Color(1f, 0.86f, 0.74f), tan = new Color(0.9f, 0.7f, 0.52f), brown = new Color(0.65f, 0.45f, 0.3f), dark = new Color(0.42f, 0.28f, 0.2f);
 		List<Head> heads = new List<Head>();
-		foreach (string id in new[] { "male_head_00", "male_head_01", "male_head_02", "male_head_03", "female_head_00", "female_head_01", "female_head_02", "female_head_03" })
+		foreach ((string id, Color skin) in new[] { ("male_head_00", light), ("male_head_01", tan), ("male_head_02", brown), ("male_head_03", dark),
+			("female_head_00", light), ("female_head_01", tan), ("female_head_02", brown), ("female_head_03", dark) })
 		{
-			heads.Add(Add<Head>(Obj(id), "id", id, "male", id.StartsWith("male")));
+			heads.Add(Add<Head>(Obj(id), "id", id, "male", id.StartsWith("male"), "skinColor", skin));
+			Skin(heads[heads.Count - 1].gameObject);
 			Prefab("Heads/" + id, heads[heads.Count - 1].gameObject);
 		}
 		GameObject[] guns = new GameObject[5];
@@ -277,6 +281,13 @@ public static class Boot
 		{
 			guns[i] = Obj(((Gun.Type)i).ToString());
 			Add<Gun>(guns[i], "fireEffect", New<FireEffect>("Muzzle", guns[i]));
+			if ((Gun.Type)i != Gun.Type.FISTS)
+			{
+				// The pointer's local down runs along the barrel.
+				GameObject laser = Obj("Laser", guns[i]);
+				laser.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
+				Add<LaserPointer>(laser, "lineRenderer", Add<LineRenderer>(laser, "positionCount", 2), "castMask", (LayerMask)LayerMask.GetMask("Players", "Walls"));
+			}
 			Prefab("Guns/" + guns[i].name, guns[i]);
 		}
 		return New<PrefabFactory>("PrefabFactory", null, "clothingPrefabs", clothing, "headPrefabs", heads,
@@ -290,8 +301,16 @@ public static class Boot
 		Obj("HeadBone", pivot).transform.localPosition = Vector3.up * 1.6f;
 		Obj("HandBone", pivot).transform.localPosition = new Vector3(0.3f, 1f, 0.3f);
 		Obj("Model", body).AddComponent<Animator>();
+		Skin(body);
 		Body b = body.AddComponent<Body>();
 		Prefab("Bodies/" + name, body);
 		return b;
+	}
+
+	static void Skin(GameObject part)
+	{
+		GameObject skin = Obj("Skin", part);
+		skin.AddComponent<SkinPart>();
+		Add<MeshRenderer>(skin, "sharedMaterial", new Material());
 	}
 }

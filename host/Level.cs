@@ -22,6 +22,74 @@ public static class Level
 			"joinLeavePanel", panel.transform, "joinLeaveEntry", Add<Text>(Obj("JoinLeaveEntry", panel, false)),
 			"joinColor", Color.green, "leaveColor", Color.red);
 		Fill(match);
+		World(canvas);
+	}
+
+	// The map's world east of the zone's centre, along z -30 going east: a building whose roof hides
+	// while the player is under it, a sliding door, a waypoint, then water with a ragdoll that drops in
+	// at the start; the room's name on the HUD.
+	static void World(GameObject hud)
+	{
+		GameObject splash = Prefab("Effects/Splash", Obj("Splash"));
+		Set(Object.FindObjectOfType<Arena>(), "splashEffect", splash);
+
+		GameObject building = Obj("Building");
+		building.transform.position = new Vector3(28f, 0f, -30f);
+		GameObject roof = Obj("Roof", building);
+		Add<RoofSelect>(roof);
+		GameObject[] panels = new GameObject[2];
+		for (int i = 0; i < panels.Length; i++)
+		{
+			panels[i] = Obj("RoofPanel", roof);
+			panels[i].layer = LayerMask.NameToLayer("Roof");
+			panels[i].transform.localPosition = new Vector3(1.5f - 3f * i, 3.5f, 0f);
+			Add<BoxCollider>(panels[i], "size", new Vector3(3f, 0.2f, 6f));
+		}
+		Add<RoofTrigger>(building, "roofPanels", panels);
+		Add<BoxCollider>(building, "isTrigger", true, "center", Vector3.up * 1.5f, "size", new Vector3(6f, 3f, 6f));
+		// The marker in the doorway turns toward the player coming from the west.
+		GameObject port = Obj("VisPort", building);
+		port.transform.localPosition = new Vector3(-3f, 1.5f, 0f);
+		GameObject shape = Obj("VisShape", port);
+		shape.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
+		shape.transform.localScale = new Vector3(2f, 3f, 0.2f);
+		Add<VisPort>(port, "visShape", shape.transform);
+
+		// Its doors part along z as a player comes within 2 units.
+		GameObject door = Obj("SlidingDoor");
+		door.transform.position = new Vector3(36f, 1f, -30f);
+		door.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		GameObject right = Obj("RightDoor", door), left = Obj("LeftDoor", door);
+		right.transform.localPosition = Vector3.left * 0.5f;
+		left.transform.localPosition = Vector3.right * 0.5f;
+		Add<SlidingDoor>(door, "triggerMask", (LayerMask)LayerMask.GetMask("Players"), "triggerRadius", 2f, "rightDoor", right.transform, "leftDoor", left.transform, "moveAmount", 1f, "moveTime", 0.5f);
+
+		GameObject waypoint = Obj("Waypoint");
+		waypoint.transform.position = new Vector3(44f, 0f, -30f);
+		Add<SphereCollider>(waypoint, "isTrigger", true, "center", Vector3.up, "radius", 1f);
+		Add<Waypoint>(waypoint);
+		Add<KeepRotating>(Obj("Arrow", waypoint), "degreesPerSecond", 90f);
+
+		// Its surface at y 0.3.
+		GameObject water = Obj("Water");
+		water.layer = LayerMask.NameToLayer("Water");
+		water.transform.position = new Vector3(54f, -0.5f, -30f);
+		Add<BoxCollider>(water, "isTrigger", true, "size", new Vector3(10f, 1.6f, 10f));
+		Add<WaterSpin>(Obj("WaterSurface", water));
+		GameObject ragdoll = Obj("Ragdoll");
+		ragdoll.transform.position = new Vector3(56f, 0.3f, -26f);
+		Add<RagdollSplash>(ragdoll, "splashEffect", splash);
+		GameObject bone = Obj("RagdollBone", ragdoll);
+		bone.transform.localPosition = Vector3.up * 2f;
+		Add<Rigidbody>(bone);
+		Add<SphereCollider>(bone, "radius", 0.3f);
+		Add<RagdollSplashTrigger>(bone);
+
+		// The room's name, pulsing, with a sheen now and then.
+		GameObject gameName = Obj("GameName", hud);
+		Add<GameNameScript>(gameName, "text", New<Text>("GameNameText", gameName));
+		Add<SinColor>(gameName, "colorA", Color.white, "colorB", Color.yellow, "speed", 3f);
+		Add<UISheen>(gameName, "anim", Add<Animator>(Obj("Sheen", gameName)));
 	}
 
 	// The ground, the arena with its loot areas and wander loop, the zone and the cameras.

@@ -14,8 +14,12 @@ public class Body : MonoBehaviour
 		return Instantiate(PrefabFactory.Instance().BodyPrefab(male));
 	}
 
+	// The head colours its skin and the body's skin shares that material.
 	public void RigHead(Head head)
 	{
+		Material skin = head.GetComponentInChildren<SkinPart>().Colorize(head.skinColor);
+		foreach (SkinPart part in GetComponentsInChildren<SkinPart>(true))
+			part.ShareMaterial(skin);
 		Rig(head.transform, "HeadBone");
 	}
 

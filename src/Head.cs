@@ -7,6 +7,7 @@ public class Head : MonoBehaviour
 {
 	public string id;
 	public bool male;
+	public Color skinColor;
 	// Set when the face is chosen before Start (snapshots), so Start keeps it.
 	public bool skipNormalStart;
 
