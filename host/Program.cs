@@ -6,7 +6,8 @@ using UnityEngine.UI;
 
 // The start: boots the game, then takes typed commands from a file named on the command line or
 // from standard input. send <object> <method> [arg] taps a button wired to that method,
-// press <object> presses the button on it, pause / resume leave the app and come back to it,
+// press <object> presses the button on it, touch down|move|up <finger> <x> <y> touches the screen,
+// spawn <x> <y> <z> sets where the player spawns next, pause / resume leave the app and come back to it,
 // wait <seconds> runs the game for that long, show <object> prints its state, texts and renderers
 // (show room: the room joined), quit ends.
 public static class Program
@@ -80,6 +81,11 @@ public static class Program
 			{
 				Touch(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries));
 			}
+			else if (words[0] == "spawn")
+			{
+				// The player's spawn point in the next match, as the tutorial sets it.
+				NetworkedPlayer.SetMySpawnPosition(new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)));
+			}
 			else if (words[0] == "pause" || words[0] == "resume")
 			{
 				Engine.Pause(words[0] == "pause");
@@ -145,6 +151,7 @@ public static class Program
 		}
 		int count = Array.FindAll(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == name).Length;
 		output.WriteLine(name + ": " + (found.gameObject.activeInHierarchy ? "active" : "inactive") + (count > 1 ? " (" + count + ")" : ""));
+		output.WriteLine("  at " + found.localPosition);
 		foreach (Text text in found.GetComponentsInChildren<Text>())
 		{
 			output.WriteLine("  " + text.name + ": " + text.text);
