@@ -23,10 +23,8 @@ public static class Boot
 		{
 			Engine.RegisterScene(level, Level.BattleMap);
 		}
-		foreach (string level in new[] { "Tutorial", "Empty" })
-		{
-			Engine.RegisterScene(level, () => { });
-		}
+		Engine.RegisterScene("Tutorial", Level.Tutorial);
+		Engine.RegisterScene("Empty", () => { });
 		Engine.Build(() => { NetworkPrefabs(); BootScene(); });
 		Engine.Step();
 	}

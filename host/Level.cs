@@ -24,6 +24,34 @@ public static class Level
 		Fill(match);
 	}
 
+	// The battle map's parts with the TutorialManager in the MatchManager's place, its prompts (each
+	// accept button advances from its step), the skip screen and the start points.
+	public static void Tutorial()
+	{
+		GameObject canvas = Hud(out GameObject input);
+		GameObject ui = canvas.transform.Find("GameplayUI").gameObject;
+		GameObject go = Obj("TutorialManager");
+		Add<PhotonView>(go);
+		TutorialManager tutorial = Add<TutorialManager>(go, "arena", Map<TutorialArena>(), "inputManager", input, "gameplayCanvas", canvas,
+			"smgAnimator", ui.transform.Find("SMGSlotArt").GetComponent<Animator>(), "playerCounter", Obj("PlayerCounter", ui, false),
+			"startPosition", Obj("StartPosition").transform, "zoneStartPosition", Obj("ZoneStartPosition").transform);
+		tutorial.startPosition.position = new Vector3(-10f, 0f, -10f);
+		GameObject prompt5 = Obj("Prompt5", canvas, false);
+		Set(tutorial, "prompt5", prompt5);
+		foreach ((string name, int step) in new[] { ("1", 1), ("2", 3), ("3", 5), ("4", 7), ("5_a", 9), ("5_b", 10), ("6", 12) })
+		{
+			GameObject prompt = Obj("Prompt" + name, name.StartsWith("5") ? prompt5 : canvas, false);
+			Add<Button>(Obj("Prompt" + name + "Accept", prompt)).onClick.AddListener(() => tutorial.AdvanceTutorial(step));
+			Set(tutorial, "prompt" + name, prompt);
+		}
+		GameObject end = canvas.transform.Find("Prompt6").gameObject;
+		Set(tutorial, "firstTutObj", Obj("FirstTutorial", end, false));
+		Set(tutorial, "otherTutObj", Obj("OtherTutorial", end, false));
+		GameObject skip = Obj("TutorialScreen", canvas);
+		Add<TutorialScreen>(skip, "leftButton", New<TutorialButton>("LeftButton", skip), "rightButton", New<TutorialButton>("RightButton", skip), "countdownText", New<Text>("Countdown", skip));
+		Fill(go);
+	}
+
 	// The ground, the arena with its loot areas and wander loop, the zone and the cameras.
 	public static T Map<T>() where T : Arena
 	{

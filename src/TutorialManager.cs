@@ -623,14 +623,13 @@ public class TutorialManager : MatchManager
                             Quaternion randomRot = Quaternion.Euler(0f, Random.Range(0f, 360f), 0f);
                             Vector3 randomPos = newGun.transform.position + randomRot * Vector3.forward * Random.Range(.7f, 1.5f); ;
 
-                            //create the ammo pickup
-                            AmmoPickup newAmmo = AmmoPickup.Create(newGun.GetGunType());
-
                             // Skips an ammo pile if the navmesh path from the gun to it is
-                            // blocked; the ammo object has already been created by then.
+                            // blocked.
                             if (NavMesh.Raycast(newGun.transform.position, randomPos, out hit, ~0))
                                 continue; //if we are dropping ammo in a bad position, don't!
 
+                            //create the ammo pickup
+                            AmmoPickup newAmmo = AmmoPickup.Create(newGun.GetGunType());
                             newAmmo.Drop(randomPos + Vector3.up * .25f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)));
                         }
                     }
