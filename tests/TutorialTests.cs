@@ -47,9 +47,12 @@ public class TutorialTests
 		Assert.True(Shown("Prompt4"));
 
 		Press("Prompt4Accept");
-		ClothingPickup[] armor = Object.FindObjectsOfType<ClothingPickup>();
-		NetworkedPlayer.myPlayer.RequestPickup(armor[0]);
-		NetworkedPlayer.myPlayer.RequestPickup(armor[1]);
+		// On a piece of armour the player takes it with a press on its slot.
+		foreach (ClothingPickup armor in Object.FindObjectsOfType<ClothingPickup>()[..2])
+		{
+			NetworkedPlayer.myPlayer.transform.position = armor.transform.position;
+			Program.Run(new StringReader("wait 0.2\npress headSlot\npress faceSlot\npress bodySlot\npress legSlot\npress footSlot\npress backpackSlot\n"), TextWriter.Null);
+		}
 		Engine.Run(2f);
 		Assert.True(Shown("Prompt5_a"));
 		Press("Prompt5_aAccept");
