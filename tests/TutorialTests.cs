@@ -48,8 +48,12 @@ public class TutorialTests
 
 		Press("Prompt4Accept");
 		// On a piece of armour the player takes it with a press on its slot.
-		foreach (ClothingPickup armor in Object.FindObjectsOfType<ClothingPickup>()[..2])
+		foreach (ClothingPickup armor in Object.FindObjectsOfType<ClothingPickup>())
 		{
+			if (armor.IsHidden())
+			{
+				continue;
+			}
 			NetworkedPlayer.myPlayer.transform.position = armor.transform.position;
 			Program.Run(new StringReader("wait 0.2\npress headSlot\npress faceSlot\npress bodySlot\npress legSlot\npress footSlot\npress backpackSlot\n"), TextWriter.Null);
 		}
