@@ -308,7 +308,7 @@ public class MenuStart : Menu
         // The cheapest gem upgrade is the price at the lowest of the four levels; with all four at
         // the top level (5) none is left to buy.
         int levelIndex = Mathf.Min(new int[] { GameController.speedLevel, GameController.ammoLevel, GameController.armorLevel, GameController.coinMultLevel });
-        int gemPrice = levelIndex == 5 ? int.MaxValue : upgrader.price[levelIndex];
+        int gemPrice = levelIndex < upgrader.price.Length ? upgrader.price[levelIndex] : int.MaxValue;
         Debug.Log(gemPrice);
         // Coins are compared with a fixed 100; the count reads 1 when either currency is enough
         // and 2 when both are.
