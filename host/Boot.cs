@@ -20,11 +20,12 @@ public static class Boot
 			Engine.AddLayer(8 + i, layers[i]);
 		}
 		// Bullets meet players and walls only.
+		int bullets = LayerMask.NameToLayer("Bullets");
 		for (int i = 0; i < 32; i++)
 		{
-			if (i != 8 && i != 10)
+			if (i != LayerMask.NameToLayer("Players") && i != LayerMask.NameToLayer("Walls"))
 			{
-				Physics.IgnoreLayerCollision(14, i);
+				Physics.IgnoreLayerCollision(bullets, i);
 			}
 		}
 		foreach (string level in new[] { "battleMap1", "battleMap2", "battleMap3" })
