@@ -30,9 +30,9 @@ public static class Boot
 		}
 		foreach (string level in new[] { "battleMap1", "battleMap2", "battleMap3" })
 		{
-			Engine.RegisterScene(level, Level.BattleMap);
+			Engine.RegisterScene(level, LevelScenes.BattleMap);
 		}
-		Engine.RegisterScene("Tutorial", Level.Tutorial);
+		Engine.RegisterScene("Tutorial", LevelScenes.Tutorial);
 		Engine.RegisterScene("Empty", () => { });
 		Engine.Build(() => { NetworkPrefabs(); BootScene(); });
 		Engine.Step();
@@ -69,9 +69,15 @@ public static class Boot
 		MenuStart start = Menu<MenuStart>(menus, "Start", MenuType.START);
 		MenuCharacter character = Menu<MenuCharacter>(menus, "Character", MenuType.CHARACTER);
 		MenuMatchOverMP matchOver = Menu<MenuMatchOverMP>(menus, "MatchOver", MenuType.MP_MATCH_OVER);
+		MenuLevelSelectSP levelSelectSP = Menu<MenuLevelSelectSP>(menus, "LevelSelectSP", MenuType.LEVEL_SELECT_SP);
+		MenuLevelSelectMP levelSelectMP = Menu<MenuLevelSelectMP>(menus, "LevelSelectMP", MenuType.LEVEL_SELECT_MP);
+		// Showing a level select screen switches the mode: offline for single player, online for multiplayer; its Play joins a match.
+		New<OfflineMode>("OfflineMode", levelSelectSP.menuObj);
+		New<OnlineMode>("OnlineMode", levelSelectMP.menuObj);
+		New<MenuSwitchButton>("PlayButton", levelSelectSP.menuObj, "menuType", MenuType.MP_JOIN);
+		New<MenuSwitchButton>("PlayButton", levelSelectMP.menuObj, "menuType", MenuType.MP_JOIN);
 		Add<MenusManager>(menus, "menus", new Menu[] { start, character, Menu<MenuJoin>(menus, "Join", MenuType.MP_JOIN), matchOver,
-			Menu<MenuArSetup>(menus, "ArSetup", MenuType.AR_SETUP), Menu<MenuLevelSelectSP>(menus, "LevelSelectSP", MenuType.LEVEL_SELECT_SP),
-			Menu<MenuLevelSelectMP>(menus, "LevelSelectMP", MenuType.LEVEL_SELECT_MP) });
+			Menu<MenuArSetup>(menus, "ArSetup", MenuType.AR_SETUP), levelSelectSP, levelSelectMP });
 
 		GameObject prompts = Obj("JoinGamePrompts");
 		Add<JoinGamePromptController>(prompts, "startPrompt", Prompt("StartPrompt", prompts, "SideMessage"),
@@ -101,8 +107,6 @@ public static class Boot
 		GameObject settingsBG = Obj("SettingsBG", screen, false);
 		SettingsMenu settings = New<SettingsMenu>("SettingsMenu", screen, "settingsBG", settingsBG, "soundToggleAnim", toggles[1], "aimAssistToggleAnim", toggles[2], "inviteToggleAnim", toggles[3]);
 		Add<MotionSmoothing>(New<Slider>("MotionSmoothing", settingsBG, "value", 0.1f).gameObject);
-		New<OnlineMode>("OnlineMode", settingsBG).gameObject.SetActive(false);
-		New<OfflineMode>("OfflineMode", settingsBG).gameObject.SetActive(false);
 		Button restore = New<Button>("RestoreButton", settings.gameObject);
 		restore.onClick.AddListener(settings.RestorePurchases);
 		restore.onClick.AddListener(() => Purchaser.Instance().RestorePurchases());

@@ -40,6 +40,18 @@ public class MenuServicesTests
 	}
 
 	[Fact]
+	public void TheSinglePlayerLevelSelectGoesOfflineAndTheMultiplayerOneBackOnline()
+	{
+		Boot();
+		Run("send MenusManager OpenMenu 5\n");
+		Assert.True(NetworkManagerTorrinex.IsInOfflineMode());
+
+		Run("send MenusManager OpenMenu 6\nwait 1\n");
+		Assert.False(PhotonNetwork.offlineMode);
+		Assert.True(PhotonNetwork.connectedAndReady);
+	}
+
+	[Fact]
 	public void AfterTheFirstMatchTheRewardBoxPaysThenWaitsAndItsNotificationIsScheduled()
 	{
 		string prefs = Boot();

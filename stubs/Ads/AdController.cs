@@ -17,7 +17,6 @@ public class AdController {
 
 	// Only tests call these.
 	public void LoadRewardedVideo() { videoLoaded = true; }
-	public void LoadInterstitial() { interstitialLoaded = true; }
 
 	public bool IsRewardedVideoAvailable() => videoLoaded;
 

@@ -39,20 +39,11 @@ public class NavMeshAgent : Behaviour {
 	Vector3 target;
 	bool hasTarget;
 
-	public Vector3 destination { get => hasTarget ? target : transform.position; set => SetDestination(value); }
 	public bool isOnOffMeshLink => false;
-	public float remainingDistance => hasTarget ? Vector3.Distance(transform.position, target) : 0f;
 
 	public bool SetDestination(Vector3 target) {
 		this.target = NavMesh.SamplePosition(target, out NavMeshHit hit, Mathf.Infinity, -1) ? hit.position : target;
 		hasTarget = true;
-		return true;
-	}
-
-	public bool Warp(Vector3 newPosition) {
-		transform.position = newPosition;
-		hasTarget = false;
-		velocity = Vector3.zero;
 		return true;
 	}
 

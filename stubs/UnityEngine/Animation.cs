@@ -40,13 +40,9 @@ public class Animator : Behaviour {
 		parameters[name] = true;
 		Enter(clips.Find(c => c.trigger == name));
 	}
-	public void ResetTrigger(string name) { parameters[name] = false; }
 	public void SetBool(string name, bool value) { parameters[name] = value; }
 	public bool GetBool(string name) => Get<bool>(name);
 	public void SetInteger(string name, int value) { parameters[name] = value; }
-	public int GetInteger(string name) => Get<int>(name);
-	public void SetFloat(string name, float value) { parameters[name] = value; }
-	public float GetFloat(string name) => Get<float>(name);
 	public void Play(string stateName) {
 		this.stateName = stateName;
 		Enter(clips.Find(c => c.name == stateName));
@@ -109,7 +105,6 @@ public class AudioClip : Object { }
 
 public class AudioSource : Behaviour {
 	public AudioClip clip;
-	public float volume = 1f;
 	public bool loop;
 	public bool isPlaying;
 

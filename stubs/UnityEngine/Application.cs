@@ -29,21 +29,18 @@ public static class Application {
 public static class Debug {
 	public static void Log(object message) { Console.WriteLine(message); }
 	public static void LogFormat(string format, params object[] args) { Console.WriteLine(string.Format(CultureInfo.InvariantCulture, format, args)); }
-	public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 	public static void LogError(object message) { Console.WriteLine("Error: " + message); }
 	public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
 }
 
 public enum KeyCode { Escape = 27 }
 
+// No keyboard here: no key is ever released.
 public static class Input {
-	internal static HashSet<KeyCode> up = new HashSet<KeyCode>();
-	public static bool GetKeyUp(KeyCode key) => up.Contains(key);
+	public static bool GetKeyUp(KeyCode key) => false;
 }
 
 public static class Resources {
-	public static Object Load(string path) => Engine.Prefab(path);
-	public static T Load<T>(string path) where T : Object => Load(path) as T;
 	// Every scene component of the type, active or not.
 	public static T[] FindObjectsOfTypeAll<T>() where T : Component => Engine.objects.SelectMany(g => g.comps).OfType<T>().ToArray();
 }

@@ -10,20 +10,14 @@ public class Component : Object {
 	public GameObject gameObject => go;
 	public Transform transform => go.transform;
 	public override string name { get => go.name; set => go.name = value; }
-	public string tag { get => go.tag; set => go.tag = value; }
-	public bool CompareTag(string tag) => go.tag == tag;
 	internal virtual void Refresh() { }
 
 	public T GetComponent<T>() => go.GetComponent<T>();
-	public Component GetComponent(Type type) => go.GetComponent(type);
 	public T[] GetComponents<T>() => go.GetComponents<T>();
 	public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 	public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 	public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-	public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
-	public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
 	public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
-	public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, value, options); }
 }
 
 public class Behaviour : Component {
@@ -50,7 +44,7 @@ public class MonoBehaviour : Behaviour {
 			Engine.Call(this, "Awake");
 			live = !dead && go.activeInHierarchy;
 		}
-		if (!go.activeInHierarchy) Engine.StopCoroutines(this, null);
+		if (!go.activeInHierarchy) Engine.StopCoroutines(this);
 		if (live && enabled != on || !live && on) {
 			on = !on;
 			Engine.Call(this, on ? "OnEnable" : "OnDisable");
@@ -67,12 +61,6 @@ public class MonoBehaviour : Behaviour {
 		c.Step();
 		return c;
 	}
-	public void StopCoroutine(Coroutine routine) {
-		if (routine != null) routine.done = true;
-	}
-	public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, routine); }
-	public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-	public static void print(object message) { Debug.Log(message); }
 }
 
 public class YieldInstruction { }

@@ -46,12 +46,10 @@ public static class Network {
 public struct LayerMask {
 	int mask;
 
-	public int value { get => mask; set => mask = value; }
 	public static implicit operator int(LayerMask m) => m.mask;
 	public static implicit operator LayerMask(int i) => new LayerMask { mask = i };
 
 	public static int NameToLayer(string layerName) => Engine.layers.FirstOrDefault(p => p.Value == layerName, new KeyValuePair<int, string>(-1, null)).Key;
-	public static string LayerToName(int layer) => Engine.layers.TryGetValue(layer, out string n) ? n : "";
 	public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
 }
 

@@ -19,7 +19,6 @@ public static class Engine {
 	static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 	static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 	internal static Dictionary<int, string> layers;
-	static HashSet<KeyCode> keys = new HashSet<KeyCode>();
 	static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 	static Engine() { ResetLayers(); }
@@ -35,14 +34,12 @@ public static class Engine {
 		destroys.Clear();
 		scenes.Clear();
 		prefabs.Clear();
-		keys.Clear();
 		level = null;
 		holding = 0;
 		ResetLayers();
 		Time.t = Time.ut = 0;
 		Time.frameCount = 0;
 		Time.timeScale = 1f;
-		Input.up.Clear();
 		Physics.Clear();
 		UI.Graphic.dirty.Clear();
 		RenderTexture.active = null;
@@ -72,15 +69,11 @@ public static class Engine {
 
 	public static void AddLayer(int index, string name) { layers[index] = name; }
 
-	public static void KeyUp(KeyCode key) { keys.Add(key); }
-
 	public static void Step() {
 		Time.frameCount++;
 		Time.ut += deltaTime;
 		Time.t += Time.deltaTime;
 		WWW.Settle(Time.ut);
-		Input.up = keys;
-		keys = new HashSet<KeyCode>();
 		Physics.Simulate();
 		beforeUpdate?.Invoke();
 		foreach (MonoBehaviour b in Behaviours()) if (b.on && !b.started) { b.started = true; Call(b, "Start"); }
@@ -108,7 +101,6 @@ public static class Engine {
 	}
 
 	public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
-	public static void Focus(bool focused) { Broadcast("OnApplicationFocus", focused); }
 
 	public static void Quit() {
 		Broadcast("OnApplicationQuit", null);
@@ -126,8 +118,8 @@ public static class Engine {
 		coroutines.RemoveAll(c => c.done);
 	}
 
-	internal static void StopCoroutines(MonoBehaviour b, System.Collections.IEnumerator routine) {
-		foreach (Coroutine c in coroutines) if (c.owner == (object)b && (routine == null || c.routine == routine)) c.done = true;
+	internal static void StopCoroutines(MonoBehaviour b) {
+		foreach (Coroutine c in coroutines) if (c.owner == (object)b) c.done = true;
 	}
 
 	// The most derived method of that name taking no argument or one (public or not), as the engine finds messages.
@@ -181,7 +173,6 @@ public static class Time {
 	internal static double t, ut;
 	public static float time => (float)t;
 	public static float deltaTime => Engine.deltaTime * timeScale;
-	public static float unscaledTime => (float)ut;
 	public static float realtimeSinceStartup => (float)ut;
 	public static float timeScale = 1f;
 	public static int frameCount { get; internal set; }

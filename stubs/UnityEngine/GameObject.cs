@@ -12,7 +12,6 @@ public sealed class GameObject : Object {
 	public string tag = "Untagged";
 	public bool isStatic;
 
-	public GameObject() : this("New Game Object") { }
 	public GameObject(string name) {
 		this.name = name;
 		comps.Add(new Transform { go = this });
@@ -24,7 +23,6 @@ public sealed class GameObject : Object {
 	public bool activeSelf => self;
 	public bool activeInHierarchy => self && (transform.p == null || transform.p.go.activeInHierarchy);
 	public bool active { get => activeInHierarchy; set => SetActive(value); }
-	public bool CompareTag(string tag) => this.tag == tag;
 
 	public void SetActive(bool value) {
 		if (self == value) return;
@@ -60,7 +58,6 @@ public sealed class GameObject : Object {
 		foreach (Component c in comps) if (c is T t) return t;
 		return default;
 	}
-	public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
 	public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
 
 	public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -85,13 +82,6 @@ public sealed class GameObject : Object {
 	public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 	public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
 		if (!Engine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-	}
-
-	public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-	public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-		bool found = false;
-		foreach (Transform t in GetComponentsInChildren<Transform>()) found |= Engine.Send(t.go, methodName, value);
-		if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 	}
 
 	public static GameObject Find(string name) {

@@ -25,7 +25,6 @@ public class Object {
 	public static void Destroy(Object obj, float t = 0f) {
 		if (obj is not null) Engine.destroys.Add((obj, Time.t + t));
 	}
-	public static void DestroyImmediate(Object obj) { Engine.Kill(obj); }
 
 	public static void DontDestroyOnLoad(Object obj) {
 		GameObject g = obj as GameObject ?? ((Component)obj).gameObject;

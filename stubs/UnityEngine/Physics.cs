@@ -41,14 +41,12 @@ public class Rigidbody : Component {
 public class Collision {
 	public Vector3 relativeVelocity;
 	public Collider collider;
-	public GameObject gameObject => collider.gameObject;
 }
 
 public struct RaycastHit {
 	public Vector3 point;
 	public float distance;
 	public Collider collider;
-	public Transform transform => collider.transform;
 }
 
 // A sphere (center, radius) or a box (center, half extents, rotation) in world space.

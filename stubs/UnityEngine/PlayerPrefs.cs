@@ -8,7 +8,7 @@ namespace UnityEngine;
 
 public static class PlayerPrefs {
 	public static string path = "playerprefs.json";
-	// Each value is stored with its kind: "i:5", "f:0.5", "s:text".
+	// Each value is stored with its kind: "i:5", "s:text".
 	internal static Dictionary<string, string> prefs;
 
 	static Dictionary<string, string> Prefs => prefs ??= File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
@@ -17,12 +17,9 @@ public static class PlayerPrefs {
 
 	public static bool HasKey(string key) => Prefs.ContainsKey(key);
 	public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i') is string v ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-	public static float GetFloat(string key, float defaultValue = 0f) => Get(key, 'f') is string v ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
 	public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
 	public static void SetInt(string key, int value) { Prefs[key] = "i:" + value.ToString(CultureInfo.InvariantCulture); }
-	public static void SetFloat(string key, float value) { Prefs[key] = "f:" + value.ToString("R", CultureInfo.InvariantCulture); }
 	public static void SetString(string key, string value) { Prefs[key] = "s:" + value; }
 	public static void DeleteKey(string key) { Prefs.Remove(key); }
-	public static void DeleteAll() { Prefs.Clear(); }
 	public static void Save() { File.WriteAllText(path, JsonSerializer.Serialize(Prefs)); }
 }

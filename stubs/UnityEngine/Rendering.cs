@@ -10,7 +10,6 @@ public class Camera : Behaviour {
 	public RenderTexture targetTexture;
 	public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
-	public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 	public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
 	public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
 
@@ -19,12 +18,6 @@ public class Camera : Behaviour {
 		Engine.Send(gameObject, "OnPostRender", null);
 	}
 
-	// A perspective view with a vertical field of view of 60 degrees; screen z is the distance in front of the camera.
-	public Vector3 WorldToScreenPoint(Vector3 position) {
-		Vector3 v = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-		float k = v.z * (float)Math.Tan(halfFov);
-		return new Vector3((v.x / (k * pixelWidth / pixelHeight) + 1f) / 2f * pixelWidth, (v.y / k + 1f) / 2f * pixelHeight, v.z);
-	}
 	public Vector3 ScreenToWorldPoint(Vector3 position) {
 		float k = position.z * (float)Math.Tan(halfFov);
 		Vector3 v = new Vector3((position.x / pixelWidth * 2f - 1f) * k * pixelWidth / pixelHeight, (position.y / pixelHeight * 2f - 1f) * k, position.z);
@@ -92,7 +85,6 @@ public class LineRenderer : Renderer {
 		Array.Copy(positions, points, Math.Min(positions.Length, points.Length));
 		return points.Length;
 	}
-	public Vector3 GetPosition(int index) => points[index];
 }
 
 public class Material : Object {
@@ -112,11 +104,8 @@ public class Material : Object {
 
 	T Get<T>(string name) => values.TryGetValue(name, out object v) && v is T t ? t : default;
 	public void SetInt(string name, int value) { values[name] = (float)value; }
-	public int GetInt(string name) => (int)Get<float>(name);
 	public void SetFloat(string name, float value) { values[name] = value; }
-	public float GetFloat(string name) => Get<float>(name);
 	public void SetVector(string name, Vector4 value) { values[name] = value; }
-	public Vector4 GetVector(string name) => Get<Vector4>(name);
 	public void SetColor(string name, Color value) { values[name] = value; }
 	public Color GetColor(string name) => Get<Color>(name);
 	public void SetTextureScale(string name, Vector2 value) { values[name + "_ST"] = value; }
@@ -143,7 +132,6 @@ public class Texture2D : Texture {
 	internal Texture2D(byte[] bytes) : this(PngSize(bytes, 16), PngSize(bytes, 20)) { data = bytes; }
 	static int PngSize(byte[] b, int at) => b.Length >= 24 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G' ? b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3] : 8;
 
-	public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 	public void SetPixel(int x, int y, Color color) {
 		if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
 	}
@@ -170,12 +158,4 @@ public class RenderTexture : Texture {
 		this.height = height;
 		pixels = new Color[width * height];
 	}
-}
-
-public class Sprite : Object {
-	public Texture2D texture;
-	public Rect rect;
-	public Vector2 pivot;
-
-	public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot };
 }

@@ -17,10 +17,8 @@ public class Transform : Component, IEnumerable {
 	public Vector3 localPosition { get => lp; set => lp = value; }
 	public Quaternion localRotation { get => lr; set => lr = value; }
 	public Vector3 localScale { get => ls; set => ls = value; }
-	public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
 	public Vector3 position { get => p == null ? lp : p.TransformPoint(lp); set => lp = p == null ? value : p.InverseTransformPoint(value); }
 	public Quaternion rotation { get => p == null ? lr : p.rotation * lr; set => lr = p == null ? value : Quaternion.Inverse(p.rotation) * value; }
-	public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 	public Vector3 lossyScale => p == null ? ls : Vector3.Scale(p.lossyScale, ls);
 	public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 	public Vector3 right => rotation * Vector3.right;
@@ -63,19 +61,13 @@ public class Transform : Component, IEnumerable {
 		if (p != null) v = p.InverseTransformPoint(v);
 		return Divide(Quaternion.Inverse(lr) * (v - lp), ls);
 	}
-	public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
 	public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { Turn(Quaternion.Euler(eulers), relativeTo); }
-	public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) { Turn(Quaternion.Euler(xAngle, yAngle, zAngle), relativeTo); }
 	public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Turn(Quaternion.AngleAxis(angle, axis), relativeTo); }
 	void Turn(Quaternion q, Space relativeTo) {
 		if (relativeTo == Space.Self) lr = lr * q;
 		else rotation = q * rotation;
 	}
-
-	public void LookAt(Transform target) { LookAt(target.position); }
-	public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-	public void LookAt(Vector3 worldPosition, Vector3 worldUp) { rotation = Quaternion.LookRotation(worldPosition - position, worldUp); }
 
 	// Takes the place of the transform it replaces (AddComponent<RectTransform>).
 	internal void Take(Transform old) {
@@ -95,5 +87,4 @@ public class Transform : Component, IEnumerable {
 public class RectTransform : Transform {
 	public Vector2 anchoredPosition;
 	public Vector2 pivot = new Vector2(0.5f, 0.5f);
-	public Vector2 sizeDelta = new Vector2(100f, 100f);
 }

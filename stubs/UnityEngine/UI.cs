@@ -42,11 +42,9 @@ namespace UnityEngine.UI {
 
 	public class Image : Graphic {
 		public float fillAmount = 1f;
-		public Sprite sprite;
 	}
 
 	public class Button : MonoBehaviour {
-		public bool interactable = true;
 		public UnityEvent onClick = new UnityEvent();
 	}
 
@@ -63,7 +61,6 @@ namespace UnityEngine.Events {
 		List<UnityAction> listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
 	}
 }

@@ -24,22 +24,6 @@ public struct Quaternion : IEquatable<Quaternion> {
 	public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 	public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
-	public Vector3 eulerAngles {
-		get {
-			float sx = 2f * (w * x - y * z), ex, ey, ez = 0f;
-			if (Math.Abs(sx) > 0.99999f) {
-				ex = 90f * Math.Sign(sx);
-				ey = (float)Math.Atan2(2f * (w * y - x * z), 1f - 2f * (y * y + z * z)) * Mathf.Rad2Deg;
-			} else {
-				ex = (float)Math.Asin(sx) * Mathf.Rad2Deg;
-				ey = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y)) * Mathf.Rad2Deg;
-				ez = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z)) * Mathf.Rad2Deg;
-			}
-			return new Vector3(Mathf.Repeat(ex, 360f), Mathf.Repeat(ey, 360f), Mathf.Repeat(ez, 360f));
-		}
-		set { this = Euler(value); }
-	}
-
 	public static Quaternion LookRotation(Vector3 forward, Vector3 upwards) {
 		Vector3 f = forward.normalized;
 		if (f == Vector3.zero) {
@@ -69,16 +53,15 @@ public struct Quaternion : IEquatable<Quaternion> {
 	}
 	public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
-	public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => Blend(a, b, Mathf.Clamp01(t), false);
-	public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => Blend(a, b, Mathf.Clamp01(t), true);
+	public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => Blend(a, b, Mathf.Clamp01(t));
 
-	static Quaternion Blend(Quaternion a, Quaternion b, float t, bool spherical) {
+	static Quaternion Blend(Quaternion a, Quaternion b, float t) {
 		float d = Dot(a, b), ka = 1f - t, kb = t;
 		if (d < 0f) {
 			d = -d;
 			kb = -t;
 		}
-		if (spherical && d < 0.9995f) {
+		if (d < 0.9995f) {
 			double th = Math.Acos(d), sn = Math.Sin(th);
 			ka = (float)(Math.Sin((1 - t) * th) / sn);
 			kb = (float)(Math.Sin(t * th) / sn) * Math.Sign(kb);
@@ -86,11 +69,6 @@ public struct Quaternion : IEquatable<Quaternion> {
 		Quaternion q = new Quaternion(a.x * ka + b.x * kb, a.y * ka + b.y * kb, a.z * ka + b.z * kb, a.w * ka + b.w * kb);
 		float m = (float)Math.Sqrt(Dot(q, q));
 		return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
-	}
-
-	public static float Angle(Quaternion a, Quaternion b) {
-		float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-		return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
 	}
 
 	public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
@@ -104,8 +82,6 @@ public struct Quaternion : IEquatable<Quaternion> {
 		return v + q.w * t + Vector3.Cross(u, t);
 	}
 
-	public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-	public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
 	public bool Equals(Quaternion o) => x == o.x && y == o.y && z == o.z && w == o.w;
 	public override bool Equals(object o) => o is Quaternion q && Equals(q);

@@ -10,7 +10,6 @@ public struct Vector2 : IEquatable<Vector2> {
 	public Vector2(float x, float y) { this.x = x; this.y = y; }
 
 	public static Vector2 zero => new Vector2(0f, 0f);
-	public static Vector2 one => new Vector2(1f, 1f);
 
 	public float sqrMagnitude => x * x + y * y;
 	public float magnitude => (float)Math.Sqrt(sqrMagnitude);
@@ -24,9 +23,7 @@ public struct Vector2 : IEquatable<Vector2> {
 
 	public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 	public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-	public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
 	public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-	public static Vector2 operator *(float d, Vector2 a) => a * d;
 	public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 	public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
 	public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);

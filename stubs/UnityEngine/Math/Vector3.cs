@@ -8,7 +8,6 @@ public struct Vector3 : IEquatable<Vector3> {
 	public float x, y, z;
 
 	public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-	public Vector3(float x, float y) : this(x, y, 0f) { }
 
 	public static Vector3 zero => new Vector3(0f, 0f, 0f);
 	public static Vector3 one => new Vector3(1f, 1f, 1f);
@@ -22,7 +21,6 @@ public struct Vector3 : IEquatable<Vector3> {
 	public float sqrMagnitude => x * x + y * y + z * z;
 	public float magnitude => (float)Math.Sqrt(sqrMagnitude);
 	public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-	public void Normalize() { this = normalized; }
 
 	public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 	public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);

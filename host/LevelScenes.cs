@@ -6,7 +6,7 @@ using static Scene;
 // The level scenes: one builder for the battle maps, whose parts the Tutorial reuses. A square of
 // walkable ground with the match's managers, the zone, the cameras, the input and the HUD, holding
 // the objects the scripts reach; art and layout left unset are blanks.
-public static class Level
+public static class LevelScenes
 {
 	const float half = 80f;
 
