@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -34,18 +33,13 @@ public static class Cloud
 		}
 		else if (words[1] == "spawn")
 		{
-			PhotonCloud.Instantiate(player, "Prefabs/NetworkedPlayer", Position(words), Quaternion.identity);
+			PhotonCloud.Instantiate(player, "Prefabs/NetworkedPlayer", Program.Position(words, 3), Quaternion.identity);
 		}
 		else if (words[1] == "move")
 		{
 			NetworkedPlayer character = Array.Find(UnityEngine.Object.FindObjectsOfType<NetworkedPlayer>(), n => n.photonView.owner == player);
 			output.WriteLine(words[2] + "'s character at " + character.transform.position);
-			PhotonCloud.SendState(character.photonView, Position(words), Quaternion.identity);
+			PhotonCloud.SendState(character.photonView, Program.Position(words, 3), Quaternion.identity);
 		}
-	}
-
-	static Vector3 Position(string[] words)
-	{
-		return new Vector3(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture), float.Parse(words[5], CultureInfo.InvariantCulture));
 	}
 }

@@ -84,7 +84,7 @@ public static class Program
 			else if (words[0] == "spawn")
 			{
 				// The player's spawn point in the next match, as the tutorial sets it.
-				NetworkedPlayer.SetMySpawnPosition(new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)));
+				NetworkedPlayer.SetMySpawnPosition(Position(words, 1));
 			}
 			else if (words[0] == "pause" || words[0] == "resume")
 			{
@@ -125,6 +125,12 @@ public static class Program
 			EasyTouch.TouchEnd(finger, position);
 		}
 		Engine.Step();
+	}
+
+	// The three numbers from words[first] on, as a world position.
+	internal static Vector3 Position(string[] words, int first)
+	{
+		return new Vector3(float.Parse(words[first], CultureInfo.InvariantCulture), float.Parse(words[first + 1], CultureInfo.InvariantCulture), float.Parse(words[first + 2], CultureInfo.InvariantCulture));
 	}
 
 	static object Arg(string word)

@@ -30,11 +30,12 @@ public class MenuServicesTests
 		Boot();
 		const string toggles = "send StartMenu ToggleSound\nsend StartMenu ToggleAimAssist\nsend StartMenu ToggleInvites\nsend StartMenu ToggleOnline\n";
 		Run(toggles);
-		Assert.Equal(new[] { 0, 0, 0 }, new[] { PlayerPrefs.GetInt("sound"), PlayerPrefs.GetInt("aimAssist"), PlayerPrefs.GetInt("gameInvites") });
+		int[] Settings() => new[] { PlayerPrefs.GetInt("sound"), PlayerPrefs.GetInt("aimAssist"), PlayerPrefs.GetInt("gameInvites") };
+		Assert.Equal(new[] { 0, 0, 0 }, Settings());
 		Assert.True(PhotonNetwork.offlineMode);
 
 		Run(toggles + "wait 1\n");
-		Assert.Equal(new[] { 1, 1, 1 }, new[] { PlayerPrefs.GetInt("sound"), PlayerPrefs.GetInt("aimAssist"), PlayerPrefs.GetInt("gameInvites") });
+		Assert.Equal(new[] { 1, 1, 1 }, Settings());
 		Assert.False(PhotonNetwork.offlineMode);
 		Assert.True(PhotonNetwork.connectedAndReady);
 	}
@@ -121,15 +122,16 @@ public class MenuServicesTests
 	[Fact]
 	public void RateUsIsAskedOnTheFourthLaunchAndThePromoStaysHiddenOnTheFirst()
 	{
+		bool RateUsAsked() => GameObject.Find("RateUsPrompt").transform.Find("prompt").gameObject.activeSelf;
 		string prefs = Boot();
 		Assert.Null(GameObject.Find("PromoButton"));
 		for (int launch = 1; launch < 4; launch++)
 		{
-			Assert.False(GameObject.Find("RateUsPrompt").transform.Find("prompt").gameObject.activeSelf);
+			Assert.False(RateUsAsked());
 			Run("quit\n");
 			Boot(prefs);
 		}
-		Assert.True(GameObject.Find("RateUsPrompt").transform.Find("prompt").gameObject.activeSelf);
+		Assert.True(RateUsAsked());
 
 		Run("send RateUsPrompt PressedYes\n");
 		Assert.Equal(1, PlayerPrefs.GetInt("DidRateUs"));

@@ -9,12 +9,17 @@ public struct NavMeshHit {
 }
 
 public static class NavMesh {
-	// The nearest point on the ground within maxDistance.
-	public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask) {
+	public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask) =>
+		Sample(Ground(Physics.Colliders()), sourcePosition, out hit, maxDistance);
+
+	internal static BoxCollider[] Ground(Collider[] colliders) => colliders.OfType<BoxCollider>().Where(c => c.gameObject.isStatic).ToArray();
+
+	// The nearest point on that ground within maxDistance.
+	internal static bool Sample(BoxCollider[] ground, Vector3 sourcePosition, out NavMeshHit hit, float maxDistance) {
 		hit = new NavMeshHit { position = sourcePosition };
 		float best = float.PositiveInfinity;
-		foreach (BoxCollider ground in Physics.Colliders().OfType<BoxCollider>().Where(c => c.gameObject.isStatic)) {
-			Shape s = ground.shape;
+		foreach (BoxCollider box in ground) {
+			Shape s = box.shape;
 			Vector3 p = new Vector3(Mathf.Clamp(sourcePosition.x, s.center.x - s.half.x, s.center.x + s.half.x), s.center.y + s.half.y,
 				Mathf.Clamp(sourcePosition.z, s.center.z - s.half.z, s.center.z + s.half.z));
 			float d = Vector3.Distance(p, sourcePosition);
@@ -47,11 +52,12 @@ public class NavMeshAgent : Behaviour {
 		return true;
 	}
 
-	internal void Move(float dt) {
+	// The ground is the frame's, gathered once for all agents.
+	internal void Move(float dt, BoxCollider[] ground) {
 		if (!enabled) return;
 		Vector3 from = transform.position;
 		Vector3 to = hasTarget && !isStopped ? Vector3.MoveTowards(from, target, speed * dt) : from;
-		transform.position = NavMesh.SamplePosition(to, out NavMeshHit hit, Mathf.Infinity, -1) ? hit.position : to;
+		transform.position = NavMesh.Sample(ground, to, out NavMeshHit hit, Mathf.Infinity) ? hit.position : to;
 		velocity = dt > 0f ? (transform.position - from) / dt : Vector3.zero;
 	}
 }

@@ -121,14 +121,12 @@ public static class Physics {
 		ignoredLayers.Clear();
 	}
 
-	public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
-		if (ignore) {
-			ignoredLayers.Add((layer1, layer2));
-			ignoredLayers.Add((layer2, layer1));
-		} else {
-			ignoredLayers.Remove((layer1, layer2));
-			ignoredLayers.Remove((layer2, layer1));
-		}
+	public static void IgnoreLayerCollision(int layer1, int layer2) { Ignore(ignoredLayers, layer1, layer2); }
+	public static void IgnoreCollision(Collider collider1, Collider collider2) { Ignore(ignored, collider1, collider2); }
+
+	static void Ignore<T>(HashSet<(T, T)> pairs, T a, T b) {
+		pairs.Add((a, b));
+		pairs.Add((b, a));
 	}
 
 	static bool Meet(Collider a, Collider b) => !ignored.Contains((a, b)) && !ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer));
@@ -184,35 +182,28 @@ public static class Physics {
 		return hitInfo.collider != null;
 	}
 
-	public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) {
-		if (ignore) {
-			ignored.Add((collider1, collider2));
-			ignored.Add((collider2, collider1));
-		} else {
-			ignored.Remove((collider1, collider2));
-			ignored.Remove((collider2, collider1));
-		}
-	}
-
 	// One frame: bodies and agents move, then colliders that began or stopped overlapping get their messages.
+	// Moving enables or disables nothing, so the frame's colliders are gathered once.
 	internal static void Simulate() {
 		float dt = Time.deltaTime;
+		Collider[] live = Colliders();
+		BoxCollider[] ground = AI.NavMesh.Ground(live);
 		foreach (GameObject g in Engine.objects.Where(g => g.activeInHierarchy).ToArray()) {
 			foreach (Rigidbody r in g.comps.OfType<Rigidbody>()) {
 				if (r.isKinematic) continue;
 				if (r.useGravity) r.velocity += gravity * dt;
 				g.transform.position += r.velocity * dt;
 			}
-			foreach (AI.NavMeshAgent a in g.comps.OfType<AI.NavMeshAgent>()) a.Move(dt);
+			foreach (AI.NavMeshAgent a in g.comps.OfType<AI.NavMeshAgent>()) a.Move(dt, ground);
 		}
-		Collider[] solid = Colliders().Where(c => !c.isTrigger).ToArray();
+		Collider[] solid = live.Where(c => !c.isTrigger).ToArray();
 		foreach (SphereCollider c in solid.OfType<SphereCollider>()) {
 			Rigidbody r = c.attachedRigidbody;
 			if (r == null || r.isKinematic) continue;
 			foreach (BoxCollider b in solid.OfType<BoxCollider>())
 				if (b.attachedRigidbody == null && Meet(c, b) && c.shape.Overlaps(b.shape)) Stop(r, c, b.shape);
 		}
-		Collider[] all = Colliders().OrderBy(c => c.GetInstanceID()).ToArray();
+		Collider[] all = live.OrderBy(c => c.GetInstanceID()).ToArray();
 		Shape[] shapes = all.Select(c => c.shape).ToArray();
 		Rigidbody[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
 		HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
