@@ -86,6 +86,12 @@ public static class Program
 				// The player's spawn point in the next match, as the tutorial sets it.
 				NetworkedPlayer.SetMySpawnPosition(Position(words, 1));
 			}
+			else if (words[0] == "key")
+			{
+				// A key released on the device: up for the next frame.
+				Engine.KeyUp(Enum.Parse<KeyCode>(words[1]));
+				Engine.Step();
+			}
 			else if (words[0] == "pause" || words[0] == "resume")
 			{
 				Engine.Pause(words[0] == "pause");

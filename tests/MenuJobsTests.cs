@@ -93,4 +93,17 @@ public class MenuJobsTests
 		Assert.True(Clothing.IsIdUnlocked("clothing_mask_01"));
 		Assert.Contains("Prize Unlocked!", output.ToString());
 	}
+
+	[Fact]
+	public void TheBackKeyPressesTheActiveBackButtonAndNothingOnTheStartMenu()
+	{
+		Boot();
+		Run("send CharacterButton OnClick\nwait 0.5\nkey Escape\nwait 0.5\n");
+		Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
+		Assert.NotNull(GameObject.Find("StartScreen"));
+
+		Run("key Escape\nwait 0.5\n");
+		Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
+		Assert.NotNull(GameObject.Find("StartScreen"));
+	}
 }

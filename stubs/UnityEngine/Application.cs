@@ -35,9 +35,10 @@ public static class Debug {
 
 public enum KeyCode { Escape = 27 }
 
-// No keyboard here: no key is ever released.
+// A key the host releases is up for the one frame after the release.
 public static class Input {
-	public static bool GetKeyUp(KeyCode key) => false;
+	internal static HashSet<KeyCode> up = new HashSet<KeyCode>();
+	public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 }
 
 public static class Resources {

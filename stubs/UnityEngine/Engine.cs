@@ -19,6 +19,7 @@ public static class Engine {
 	static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 	static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 	internal static Dictionary<int, string> layers;
+	static HashSet<KeyCode> keys = new HashSet<KeyCode>();
 	static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 	static Engine() { ResetLayers(); }
@@ -34,12 +35,14 @@ public static class Engine {
 		destroys.Clear();
 		scenes.Clear();
 		prefabs.Clear();
+		keys.Clear();
 		level = null;
 		holding = 0;
 		ResetLayers();
 		Time.t = Time.ut = 0;
 		Time.frameCount = 0;
 		Time.timeScale = 1f;
+		Input.up.Clear();
 		Physics.Clear();
 		UI.Graphic.dirty.Clear();
 		RenderTexture.active = null;
@@ -69,11 +72,15 @@ public static class Engine {
 
 	public static void AddLayer(int index, string name) { layers[index] = name; }
 
+	public static void KeyUp(KeyCode key) { keys.Add(key); }
+
 	public static void Step() {
 		Time.frameCount++;
 		Time.ut += deltaTime;
 		Time.t += Time.deltaTime;
 		WWW.Settle(Time.ut);
+		Input.up = keys;
+		keys = new HashSet<KeyCode>();
 		Physics.Simulate();
 		beforeUpdate?.Invoke();
 		foreach (MonoBehaviour b in Behaviours()) if (b.on && !b.started) { b.started = true; Call(b, "Start"); }
