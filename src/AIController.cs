@@ -91,6 +91,10 @@ public class AIController : SimpleFSM
 			// KeepPreferredDistance.
 			preferredDistance = Random.Range(3f, 8f);
 		}
+		else
+		{
+			return;
+		}
 		if (aiPlayer != null)
 		{
 			aiPlayer.ZeroSmoothedTarget();
@@ -171,7 +175,7 @@ public class AIController : SimpleFSM
 					{
 						state = fleeState;
 					}
-					else if (aiPlayer.health > 0.4f)
+					else if (aiPlayer.health > 0.4f * aiPlayer.maxHealth)
 					{
 						if(state != attackState)
 						{
@@ -525,6 +529,7 @@ public class AIController : SimpleFSM
 	protected override void ExitState(State stateExited)
 	{
 		base.ExitState(stateExited);
+		pickingUp = false;
 	}
 
 
@@ -694,7 +699,7 @@ public class AIController : SimpleFSM
 		while (this != null)
 		{
 			// Squared distance: within 1 unit counts as arrived.
-			if (Vector3.SqrMagnitude(transform.position - targetPickup.transform.position) <= 1f)
+			if (targetPickup != null && Vector3.SqrMagnitude(transform.position - targetPickup.transform.position) <= 1f)
 			{
 				break;
 			}
@@ -941,7 +946,7 @@ public class AIController : SimpleFSM
 			{
 				nextFlee = Time.time + Random.Range(1f, 3f);
 				state = wanderState;
-				break;
+				yield break;
 			}
 
 			yield return new WaitForSeconds(Random.Range(0.5f, 1.5f));

@@ -62,6 +62,7 @@ public class InputManager : MonoBehaviour
 		// reporting input.
 		fireInput = curAttack = attackStart = moveStart 
 				= curMove = Vector2.zero;
+		moveIndex = attackIndex = -1;
 	}
 
 	void OnDestroy()
@@ -84,7 +85,7 @@ public class InputManager : MonoBehaviour
 
 	public void Reset()
 	{
-		fireInput = attackStart = moveStart = curMove = Vector2.zero;
+		fireInput = curAttack = attackStart = moveStart = curMove = Vector2.zero;
 
 		// Resting positions for the idle sticks, shown at half alpha until touched.
 		leftThumbImage.transform.position = new Vector3(225.0f, -130.0f, 0.0f);
@@ -157,15 +158,13 @@ public class InputManager : MonoBehaviour
 		{
 			curAttack = normPos;
 
-			// This branch clamps the move stick again, not the attack stick, so curAttack is left
-			// unclamped.
-			float dist = Vector2.Distance(moveStart, curMove);
+			float dist = Vector2.Distance(attackStart, curAttack);
 
 			if(dist > maxLength)
 			{
-				Vector2 vec = curMove - moveStart;
+				Vector2 vec = curAttack - attackStart;
 				vec *= (maxLength / dist);
-				curMove = moveStart + vec;
+				curAttack = attackStart + vec;
 			}
 
 			rightThumbImage.transform.position = uiCanvas.worldCamera.ScreenToWorldPoint( new Vector3(curAttack.x * uiCanvas.pixelRect.width, curAttack.y * uiCanvas.pixelRect.height, leftThumbImage.transform.position.z) );

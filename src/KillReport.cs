@@ -13,18 +13,18 @@ public class KillReport : MonoBehaviour
 
 	public void SetContents(string killerName, string killeeName, KillType killType) 
 	{
-		this.killerName.text = killerName;
+		this.killeeName.text = killeeName;
 
-		// Kills by turrets, laser fences and mines show "AI" as the killee name.
+		// Kills by turrets, laser fences and mines show "AI" as the killer name.
 		if(killType == KillType.TURRET ||
 			killType == KillType.LASERFENCE ||
 			killType == KillType.MINE)
 		{
-			this.killeeName.text = "AI";
+			this.killerName.text = "AI";
 		}
 		else 
 		{
-			this.killeeName.text = killeeName;
+			this.killerName.text = killerName;
 		}
 	}
 }

@@ -53,7 +53,7 @@ public class LaserPointer : MonoBehaviour
 			// The ray starts 0.5 units behind the emitter so surfaces right at it still register.
 			if (Physics.Raycast(lineRenderer.transform.position + lineRenderer.transform.up * 0.5f, -lineRenderer.transform.up, out laserHit, 20.0f, castMask))
 			{
-				lineRenderer.SetPositions(new Vector3[]{lineRenderer.transform.position, lineRenderer.transform.position - lineRenderer.transform.up * laserHit.distance});
+				lineRenderer.SetPositions(new Vector3[]{lineRenderer.transform.position, laserHit.point});
 			}
 			else
 			{

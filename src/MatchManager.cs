@@ -223,6 +223,8 @@ public class MatchManager : Photon.PunBehaviour {
 	protected void RegisterStartMatch(float timeToStart, float totalTime) {
 		registeredStartMatch = true;
 		timeToStart -=  PhotonNetwork.GetPing() / 1000f;
+		if (startMatchJob != null)
+			startMatchJob.Kill();
 		if (timeToStart >= 0) {
 			startMatchJob = new Job(StartMatch(timeToStart, totalTime), true);
 		} else {
@@ -245,7 +247,7 @@ public class MatchManager : Photon.PunBehaviour {
 			float startTime = endTime - totalTime;
 			float closeTime = endTime - 4f;
 			float nextAiAddTime = Time.time + UnityEngine.Random.Range(1f, 5f);
-			float lootAddInterval = waitTime / (lootAreas.Length + ServerSideSettings.CurrentSettings().extra_numDrops);
+			float lootAddInterval = waitTime / totalDrops;
 			float nextLootAddTime = Time.time + lootAddInterval;
 			DebugWindow.PrintMessage(string.Format("startTime={0}, closeTime={1}, endTime={2}", startTime, closeTime, endTime), Color.Lerp(Color.yellow, Color.red, 0.5f));
 			int maxPlayersForAi = ServerSideSettings.CurrentSettings().maxAiPlayers;
@@ -946,8 +948,9 @@ public class MatchManager : Photon.PunBehaviour {
 		for (int i = 0; i < scoreboardEntries.Count; i++) {
 			if (scoreboardEntries[i].player == player) {
 				if (scoreboardEntries[i].aiPhotonViewId == playerAiPhotonViewId) {
-					photonView.RPC("UpdateMatchScoreboard", PhotonTargets.All, (int)ScoreboardOp.UpdateScores, player, playerAiPhotonViewId, scoreboardEntries[i].xp + xp, scoreboardEntries[i].kills, scoreboardEntries[i].deaths);
-					if (scoreboardEntries[i].xp >= 10000 && !PhotonNetwork.offlineMode && PhotonNetwork.room != null && PhotonNetwork.room.IsOpen) {
+					int newXp = scoreboardEntries[i].xp + xp;
+					photonView.RPC("UpdateMatchScoreboard", PhotonTargets.All, (int)ScoreboardOp.UpdateScores, player, playerAiPhotonViewId, newXp, scoreboardEntries[i].kills, scoreboardEntries[i].deaths);
+					if (newXp >= 10000 && !PhotonNetwork.offlineMode && PhotonNetwork.room != null && PhotonNetwork.room.IsOpen) {
 						CloseRoom();
 					}
 					return;

@@ -80,9 +80,9 @@ public class RoofTrigger : MonoBehaviour
         BoxCollider[] colliders = GetComponentsInChildren<BoxCollider>();
         foreach (BoxCollider collider in colliders)
         {
-            // The box is half-extents of the collider size, rotated by this transform.
+            // The box is the collider's own: its centre, half its scaled size and its rotation.
             // QueryTriggerInteraction.Collide includes trigger roof colliders.
-            Collider[] roofColliders = Physics.OverlapBox(this.transform.TransformPoint(collider.center), collider.size / 2.0f, this.transform.rotation, 1 << LayerMask.NameToLayer("Roof"), QueryTriggerInteraction.Collide);
+            Collider[] roofColliders = Physics.OverlapBox(collider.transform.TransformPoint(collider.center), Vector3.Scale(collider.size, collider.transform.lossyScale) / 2.0f, collider.transform.rotation, 1 << LayerMask.NameToLayer("Roof"), QueryTriggerInteraction.Collide);
             foreach (Collider roofCollider in roofColliders)
             {
                 if (!foundRoofPanels.Contains(roofCollider.gameObject))

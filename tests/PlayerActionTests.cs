@@ -45,6 +45,22 @@ public class PlayerActionTests
 	}
 
 	[Fact]
+	public void AStickHeldWhileTheInputIsSwitchedOffLeavesNoFingerBehind()
+	{
+		NetworkedPlayer player = Spawned();
+		GameObject input = GameObject.Find("InputManager");
+		Run("touch down 1 300 300");
+		input.SetActive(false);
+		Run("touch up 1 300 300");
+		input.SetActive(true);
+		Vector3 start = player.transform.position;
+
+		Run("touch down 2 300 300\ntouch move 2 500 300\nwait 1\ntouch up 2 500 300");
+
+		Assert.True(Vector3.Distance(start, player.transform.position) > 1f);
+	}
+
+	[Fact]
 	public void AComparedHealthPackIsTakenByASlotPressAndUsedByASecond()
 	{
 		NetworkedPlayer player = Spawned();
