@@ -175,7 +175,7 @@ public class MenuArSetup : Menu {
 	}
 
 	private void OnRotate(Gesture g) {
-		if (arFrameTransform.gameObject.activeSelf) {
+		if (isOpen && arFrameTransform.gameObject.activeSelf) {
 			isRotating = true;
 			// Horizontal swipe distance in pixels maps one to one onto degrees of yaw.
 			twistAngle += g.deltaPosition.x;
@@ -184,8 +184,10 @@ public class MenuArSetup : Menu {
 	}
 
 	private void OnRotateEnd(Gesture g) {
-		// The angle is stored only when a swipe ends, not on every step.
-		GameController.arTwistAngle = twistAngle;
+		// The angle is stored only when a swipe in the open menu ends, not on every step.
+		if (isOpen) {
+			GameController.arTwistAngle = twistAngle;
+		}
 	}
 
 	private void OnEnable()

@@ -194,9 +194,8 @@ public class MenuMatchOverMP : Menu {
 		}
 		else {
 			killCountValueText.text = string.Format ("{0}", kills.ToString());
-			// With no gear totalClothings is 0 and the division gives NaN, so the percent text is
-			// meaningless.
-			gearValueText.text = string.Format ("{0}%", Mathf.CeilToInt((float)numerator/(float)totalClothings*100f).ToString());
+			// With no gear totalClothings is 0, which shows as 0%.
+			gearValueText.text = string.Format ("{0}%", (totalClothings > 0 ? Mathf.CeilToInt((float)numerator/(float)totalClothings*100f) : 0).ToString());
 		}
 
 		

@@ -33,9 +33,9 @@ public class MessageQueue : MonoBehaviour
     {
         if (queue.Count > 0)
         {
-            // Waiting for "MessageIdle" stops a new message from overwriting the text while the
-            // previous one is still on screen or animating out.
-            if (animator.GetCurrentAnimatorStateInfo(0).IsName("MessageIdle"))
+            // Waiting for "MessageIdle", out of any transition, stops a new message from overwriting
+            // the text while the previous one is still on screen or animating in or out.
+            if (animator.GetCurrentAnimatorStateInfo(0).IsName("MessageIdle") && !animator.IsInTransition(0))
             {
                 StartCoroutine(ShowMessage(queue.Dequeue()));
             }

@@ -78,7 +78,7 @@ public class PromoButton : MonoBehaviour
 
 	IEnumerator FetchInfo()
 	{
-		string destUrl =  destinationQueryUrl_and;
+		string destUrl = Application.platform == RuntimePlatform.IPhonePlayer ? destinationQueryUrl_ios : destinationQueryUrl_and;
 		WWW wwwTexture = new WWW(textureQueryUrl);
 		yield return wwwTexture;
 		if (wwwTexture.error == null || wwwTexture.error == string.Empty) {

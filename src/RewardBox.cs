@@ -85,7 +85,10 @@ public class RewardBox : MonoBehaviour
         else
         {
             anim.SetBool("Ready", false);
-            availableText.SetActive(false);
+            if(availableText != null)
+            {
+                availableText.SetActive(false);
+            }
         }
 
     }

@@ -42,7 +42,7 @@ public class SocialPrize : MonoBehaviour
     /// </summary>
     IEnumerator OpenFacebookPage()
     {
-
+        leftApp = false;
         Application.OpenURL ("fb://profile/" + this.idFacebook);
         yield return new WaitForSeconds (1f);
 

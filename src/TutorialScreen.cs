@@ -20,8 +20,11 @@ public class TutorialScreen : MonoBehaviour
 
     private void Start()
     {
-        // Marks the tutorial done and hides this screen at once on start.
-        DidTutorial();
+        // Once the tutorial is done, this screen hides at once on start.
+        if (hasDoneTutorial)
+        {
+            DidTutorial();
+        }
     }
 
     private void DidTutorial()

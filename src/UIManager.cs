@@ -165,7 +165,7 @@ public class UIManager : Photon.PunBehaviour
 	/// </summary>
 	public void UpdateCountdownTimer(float time, float totalTime )
 	{
-		if( time < lastTime )
+		if( time > lastTime )
 		{
 			lastMatchmakingChange = Time.time;
 		}

@@ -33,6 +33,15 @@ public class TutorialTests
 		Until("Prompt1");
 		TutorialManager tutorial = TutorialManager.Current();
 
+		// The first time, the skip screen stays until both its buttons are held for three seconds.
+		Assert.True(Shown("TutorialScreen"));
+		foreach (TutorialButton button in Object.FindObjectsOfType<TutorialButton>())
+		{
+			button.OnPointerDown(null);
+		}
+		Engine.Run(3.5f);
+		Assert.False(Shown("TutorialScreen"));
+
 		Press("Prompt1Accept");
 		tutorial.PlayerMoved(25f);
 		Until("Prompt2");

@@ -48,6 +48,8 @@ public class Animator : Behaviour {
 		Enter(clips.Find(c => c.name == stateName));
 	}
 	public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { name = stateName };
+	// States change at once here, with no transitions between them.
+	public bool IsInTransition(int layerIndex) => false;
 }
 
 public class AnimationClip : Object {
