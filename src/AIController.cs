@@ -734,7 +734,7 @@ public class AIController : SimpleFSM
 			{
 				if(targetPickup is CratePickup)
 				{
-					bool wentFirst = false;
+					bool tookGun = false;
 
 					// Without a gun, take the first real gun in a crate; otherwise take the
 					// crate's first item.
@@ -745,13 +745,13 @@ public class AIController : SimpleFSM
 							if(a is GunPickup && ((GunPickup)a).gunDescriptor != null && ((GunPickup)a).gunDescriptor.type != Gun.Type.FISTS)
 							{
 								a.photonView.RPC("PickUp", PhotonTargets.MasterClient, aiPlayer.photonView.viewID);
-								wentFirst = true;
+								tookGun = true;
 								break;
 							}
 						}
 					}
 
-					if(!wentFirst && ((CratePickup)targetPickup).contents.Count > 0)
+					if(!tookGun && ((CratePickup)targetPickup).contents.Count > 0)
 					{
 						((CratePickup)targetPickup).contents[0].photonView.RPC("PickUp", PhotonTargets.MasterClient, aiPlayer.photonView.viewID);
 					}
@@ -803,7 +803,7 @@ public class AIController : SimpleFSM
 						GunPickup gp = wp.GetComponent<GunPickup>();
 						CratePickup cp = wp.GetComponent<CratePickup>();
 
-						bool flag = false;
+						bool qualifies = false;
 
 						if(gp != null)
 						{
@@ -814,7 +814,7 @@ public class AIController : SimpleFSM
 
 							wp = gp;
 
-							flag = true;
+							qualifies = true;
 						}
 
 						if(cp != null)
@@ -826,11 +826,11 @@ public class AIController : SimpleFSM
 
 							wp = cp;
 
-							flag = true;
+							qualifies = true;
 						}
 
 						
-						if(!flag)
+						if(!qualifies)
 						{
 							continue;
 						}

@@ -226,14 +226,14 @@ public class GameController : MonoBehaviour
           if (saveStateResponse.Item.clothingList != null && saveStateResponse.Item.clothingList.SS != null)
           {
             List<string> clothingList = new List<string>(saveStateResponse.Item.clothingList.SS);
-            foreach (string ids in PrefabFactory.Instance().ClothingIds())
+            foreach (string id in PrefabFactory.Instance().ClothingIds())
             {
-              if (!string.IsNullOrEmpty(ids))
+              if (!string.IsNullOrEmpty(id))
               {
-                if (clothingList.Contains(ids))
-                  Clothing.UnlockId(ids);
+                if (clothingList.Contains(id))
+                  Clothing.UnlockId(id);
                 else
-                  Clothing.LockId(ids);
+                  Clothing.LockId(id);
               }
             }
           }

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// </summary>
 public class InputManager : MonoBehaviour
 {
-	static InputManager inputManager2 = null;
+	static InputManager instance = null;
 	/// <summary>
 	/// Finger indices owning each stick; -1 means the stick is free, so a second finger on the same
 	/// half is ignored.
@@ -42,7 +42,7 @@ public class InputManager : MonoBehaviour
 
 	public static InputManager Instance()
 	{
-		return inputManager2;
+		return instance;
 	}
 
 	void OnEnable()
@@ -75,7 +75,7 @@ public class InputManager : MonoBehaviour
 	// Use this for initialization
 	void Awake () 
 	{
-		inputManager2 = this;
+		instance = this;
 	}
 
 	void Start()

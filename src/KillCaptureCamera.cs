@@ -32,15 +32,15 @@ public class KillCaptureCamera : MonoBehaviour
 			kcc.transform.localPosition = new Vector3(0.0f, 0.0f, -(target - position).magnitude);
 
 			// align the camera with obstacles
-			int hack = 0;
+			int turns = 0;
 			// Turns the rig in 30 degree steps while layer 10 blocks the view, giving up after 12
 			// steps, one full turn.
 			while(Physics.Raycast(kcc.transform.position - kcc.transform.forward * 5.0f,
 				kcc.transform.forward,
-				Mathf.Abs(kcc.transform.localPosition.z) + 5.0f, 1 << 10) && hack < 12) 
+				Mathf.Abs(kcc.transform.localPosition.z) + 5.0f, 1 << 10) && turns < 12) 
 			{
 				kcc.transform.parent.Rotate(new Vector3(0.0f, 30.0f, 0.0f), Space.World);
-				++hack;
+				++turns;
 			}
 
 			kcc.camera.Render();

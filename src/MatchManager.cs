@@ -752,7 +752,7 @@ public class MatchManager : Photon.PunBehaviour {
 
 	[PunRPC]
 	protected void ReportBoundsDeath(PhotonPlayer player, int aiPhotonViewId) {
-		string displayMessage = string.Empty;
+		string playerName = string.Empty;
 
 		// update dead players
 		bool alreadyDead = false;
@@ -783,14 +783,14 @@ public class MatchManager : Photon.PunBehaviour {
 			if (e.player == player && e.aiPhotonViewId == aiPhotonViewId) {
 				playerEntry = e;
 				foundPlayer = true;
-				displayMessage = playerEntry.name;
+				playerName = playerEntry.name;
 				break;
 			}
 		}
 
-		if (player != null && !string.IsNullOrEmpty(displayMessage)) {
+		if (player != null && !string.IsNullOrEmpty(playerName)) {
 			UIManager manager = UIManager.Instance();
-			manager.photonView.RPC("ReportBoundsDeath", PhotonTargets.All, displayMessage);
+			manager.photonView.RPC("ReportBoundsDeath", PhotonTargets.All, playerName);
 		}
 
 		PhotonNetwork.SendOutgoingCommands();

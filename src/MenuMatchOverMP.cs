@@ -258,21 +258,21 @@ public class MenuMatchOverMP : Menu {
 
 		// Rank gives up to 100 points (1st = 100, last = 0), kills up to the bonus at outOf-1
 		// kills, gear up to 50.
-		int score2 = Mathf.RoundToInt (100f * Mathf.InverseLerp (outOf, 1, rank) + 
+		int matchScore = Mathf.RoundToInt (100f * Mathf.InverseLerp (outOf, 1, rank) + 
 			offlineRankBonus * Mathf.InverseLerp (0, outOf - 1, kills) +
 			50f * Mathf.InverseLerp (0, totalClothings, numerator));
 
 		// Example: 1st of 8 with 7 kills online and 50% gear gives 100+100+25 = 225, inside the
 		// 5..250 clamp.
-		if (score2 < 5) {
-			score2 = 5;
+		if (matchScore < 5) {
+			matchScore = 5;
 		}
-		else if (score2 > 250) {
-			score2 = 250;
+		else if (matchScore > 250) {
+			matchScore = 250;
 		}
 
 		if (isDisqualified) {
-			score2 = 0;
+			matchScore = 0;
 		}
 
 		if (isDisqualified) {
@@ -284,14 +284,14 @@ public class MenuMatchOverMP : Menu {
 		else {
 			// With coinMultLevel 2 the divisor is 8, so 225 points pay 28 coins; integer division
 			// rounds down.
-			coinsCollected = score2 / (pointsPerKill - GameController.coinMultLevel);
-			scoreValueText.text = string.Format ("{0}: {1}", Localizer.String ("gr_179", true, new string[]{}), score2.ToString());
+			coinsCollected = matchScore / (pointsPerKill - GameController.coinMultLevel);
+			scoreValueText.text = string.Format ("{0}: {1}", Localizer.String ("gr_179", true, new string[]{}), matchScore.ToString());
 			coinsValueText.text = coinsCollected.ToString ();
 			coinsCalcText.text = string.Format ("{0}/{1} =", Localizer.String ("gr_179", true, new string[]{}), (pointsPerKill - GameController.coinMultLevel).ToString());
 		}
 
 		// The reported "high score" is a running total of every match score, not a best.
-		int adjHighScore = PlayerPrefs.GetInt ("highScore", 0) + score2;
+		int adjHighScore = PlayerPrefs.GetInt ("highScore", 0) + matchScore;
 
 		PlayerPrefs.SetInt ("highScore", adjHighScore);
 		AppAdvisory.social.LeaderboardManager.ReportScore (adjHighScore);
@@ -314,7 +314,7 @@ public class MenuMatchOverMP : Menu {
 		trophyKills.text = TrophiesManager.Instance().GetCurrentTargetXP().ToString();
 		// When XP unlocks a trophy, only that trophy's art and bands stay visible; the arrays must
 		// match trophies in length.
-		if (TrophiesManager.Instance().SubmitXP(score2)) {
+		if (TrophiesManager.Instance().SubmitXP(matchScore)) {
 			trophyKills.text = TrophiesManager.Instance().GetTargetXP (TrophiesManager.trophyUnlocked).ToString ();
 			newTrophy = true;
 			for (int i = 0; i < trophies.Length; i++) {

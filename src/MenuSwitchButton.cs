@@ -34,9 +34,9 @@ public class MenuSwitchButton : MonoBehaviour
             }
             else
             {
-                foreach(NetworkedPlayer go in FindObjectsOfType<NetworkedPlayer>())
+                foreach(NetworkedPlayer player in FindObjectsOfType<NetworkedPlayer>())
                 {
-                    Destroy(go.gameObject);
+                    Destroy(player.gameObject);
                 }
             }
             

@@ -16,7 +16,7 @@ public class RewardBox : MonoBehaviour
     [SerializeField] Text coinPrizeText;
     [SerializeField] GameObject requestMessage;
     [SerializeField] MenuStart startMenuUI;
-    int num;
+    int coinPrize;
     bool startMenu = false;
 
     int prizeNum;
@@ -98,8 +98,8 @@ public class RewardBox : MonoBehaviour
         anim.SetTrigger("Open");
         availableAnim.SetTrigger("Open");
         SoundManager.PlaySound2D(GameSound.Menu_DailyPrize, 1.0f);
-        num = (Random.Range(4, 10) * 10);
-        coinPrizeText.text = "+" + num.ToString();
+        coinPrize = (Random.Range(4, 10) * 10);
+        coinPrizeText.text = "+" + coinPrize.ToString();
         opening = true;
         StartCoroutine(GiveCoins());
     }
@@ -107,7 +107,7 @@ public class RewardBox : MonoBehaviour
     IEnumerator GiveCoins()
     {
         yield return new WaitForSeconds(1.75f);
-        GameController.GetCoins(num);
+        GameController.GetCoins(coinPrize);
         prizeNum++;
         PlayerPrefs.SetInt("prizeNum", prizeNum);
         GameController.Save();

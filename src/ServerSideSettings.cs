@@ -132,12 +132,12 @@ public class ServerSideSettings : MonoBehaviour
 
         public string ToJson()
         {
-            string resut = JsonUtility.ToJson(this, true);
+            string result = JsonUtility.ToJson(this, true);
             foreach (string[] obf in obfuscators)
             {
-            	resut = resut.Replace (obf [0], obf [1]);
+            	result = result.Replace (obf [0], obf [1]);
             }
-            return resut;
+            return result;
         }
 
         /// <summary>

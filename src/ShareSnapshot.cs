@@ -84,33 +84,33 @@ public class ShareSnapshot : MonoBehaviour
 
         if (PlayerPrefs.HasKey("highScoreInfo"))
         {
-            string sR = PlayerPrefs.GetString("highScoreInfo");
-            if (!string.IsNullOrEmpty(sR))
+            string savedJson = PlayerPrefs.GetString("highScoreInfo");
+            if (!string.IsNullOrEmpty(savedJson))
             {
-                ShareInfo toR = JsonUtility.FromJson<ShareInfo>(sR);
-                if (toR != null)
+                ShareInfo savedInfo = JsonUtility.FromJson<ShareInfo>(savedJson);
+                if (savedInfo != null)
                 {
-                    highestRank = toR.rank;
-                    this.makeSnapshot(toR.headId, toR.baseClothingIds, toR.armor, toR.guns, toR.rank);
+                    highestRank = savedInfo.rank;
+                    this.makeSnapshot(savedInfo.headId, savedInfo.baseClothingIds, savedInfo.armor, savedInfo.guns, savedInfo.rank);
                     return; // early
                 }
             }
         }
 
         // need default
-        ShareInfo toS = new ShareInfo();
-        toS.rank = 1000;
-        toS.headId = Head.SelectedHeadId();
-        toS.baseClothingIds = new string[] { Clothing.SelectedClothingId(Clothing.Type.SHIRT), Clothing.SelectedClothingId(Clothing.Type.PANTS) };
-        toS.armor = new Clothing.ClothingComboDescriptor[0];
-        toS.guns = new Gun.GunDescriptor[] { Gun.DefaultDescriptor() };
-        string s = JsonUtility.ToJson(toS);
-        if (!string.IsNullOrEmpty(s)) 
+        ShareInfo defaultInfo = new ShareInfo();
+        defaultInfo.rank = 1000;
+        defaultInfo.headId = Head.SelectedHeadId();
+        defaultInfo.baseClothingIds = new string[] { Clothing.SelectedClothingId(Clothing.Type.SHIRT), Clothing.SelectedClothingId(Clothing.Type.PANTS) };
+        defaultInfo.armor = new Clothing.ClothingComboDescriptor[0];
+        defaultInfo.guns = new Gun.GunDescriptor[] { Gun.DefaultDescriptor() };
+        string defaultJson = JsonUtility.ToJson(defaultInfo);
+        if (!string.IsNullOrEmpty(defaultJson)) 
         {
             // Saving the default means later runs load it instead of rebuilding it.
-            PlayerPrefs.SetString("highScoreInfo", s);
+            PlayerPrefs.SetString("highScoreInfo", defaultJson);
         }
-        this.MakeSnapshot(toS.headId, toS.baseClothingIds, toS.armor, toS.guns, toS.rank);
+        this.MakeSnapshot(defaultInfo.headId, defaultInfo.baseClothingIds, defaultInfo.armor, defaultInfo.guns, defaultInfo.rank);
     }
 
     void Update()

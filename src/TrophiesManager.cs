@@ -74,10 +74,10 @@ public class TrophiesManager : MonoBehaviour
     /// The parameter is true when the app is being paused, so this branch returns on pause and
     /// saves on resume.
     /// </summary>
-    void OnApplicationPause(bool hasFocus)
+    void OnApplicationPause(bool pauseStatus)
     {
         //we save on pausing!
-        if (hasFocus)
+        if (pauseStatus)
         {
             return;
         }

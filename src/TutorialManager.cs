@@ -382,13 +382,13 @@ public class TutorialManager : MatchManager
                 {
                     if (ai != null && ai.photonView != null)
                     {
-                        Vector2 overPos;
+                        Vector2 normPos;
 
                         //set spawn position to somewhere not too close to the player
                         ai.SetSpawnPosition(
                             Arena.Current().NormalizedPositionToWalkablePosition(myPos + 
                             new Vector2(Random.Range(0.1f, 0.2f) * (Random.Range(0, 2) == 0 ? -1 : 1), Random.Range(0.1f, 0.2f) * (Random.Range(0, 2) == 0 ? -1 : 1)),
-                            out overPos, true));
+                            out normPos, true));
 
                         ai.photonView.RPC("DoSpawn", (ai != null) ? PhotonNetwork.masterClient : ai.photonView.owner);
                     }
@@ -452,9 +452,9 @@ public class TutorialManager : MatchManager
                 prompt6.SetActive(false);
                 // Read before SetDoneTutorial, because that call changes the value; first-time
                 // players go straight into a real match.
-                bool firstTut = GameController.HasDoneTutorial();
+                bool hadDoneTutorial = GameController.HasDoneTutorial();
                 GameController.SetDoneTutorial();
-                QuitTutorial(!firstTut);
+                QuitTutorial(!hadDoneTutorial);
                 break;
             default:
                 break;
@@ -490,9 +490,9 @@ public class TutorialManager : MatchManager
 
         ObjectPoolManager.Instance.Purge();
         CleanUp();
-        foreach (NetworkedPlayer ai in FindObjectsOfType<NetworkedPlayer>())
+        foreach (NetworkedPlayer player in FindObjectsOfType<NetworkedPlayer>())
         {
-            Destroy(ai.gameObject);
+            Destroy(player.gameObject);
             
         }
         if (!goPlay)
@@ -592,7 +592,7 @@ public class TutorialManager : MatchManager
     private IEnumerator DropTutorialLoot()
     {
         // Number of extra ammo piles per non-pistol gun: 0, 1 or 2, with 1 four times as likely.
-        int groundIndex = Util.WeightedChoice<int>(new float[] { 1, 4, 1 }, new int[] { 0, 1, 2 });
+        int ammoPileCount = Util.WeightedChoice<int>(new float[] { 1, 4, 1 }, new int[] { 0, 1, 2 });
 
         Vector2 normPos;
 
@@ -618,7 +618,7 @@ public class TutorialManager : MatchManager
                     if(newGun.GetGunType() != Gun.Type.PISTOL)
                     {
                         //drop a random amount of ammo
-                        for (int i = 0; i < groundIndex; i++)
+                        for (int i = 0; i < ammoPileCount; i++)
                         {
                             Quaternion randomRot = Quaternion.Euler(0f, Random.Range(0f, 360f), 0f);
                             Vector3 randomPos = newGun.transform.position + randomRot * Vector3.forward * Random.Range(.7f, 1.5f); ;

@@ -8,11 +8,11 @@ using System.Collections;
 public class UISheen : MonoBehaviour {
 	[SerializeField] private Animator anim;
 
-	private float startTime = 0;
+	private float startDelay = 0;
 
 	private void OnEnable() {
 		//Randomize the start
-		startTime = Random.Range(1f, 3f);
+		startDelay = Random.Range(1f, 3f);
 		StartCoroutine(WaitTimer());
 	}
 
@@ -29,8 +29,8 @@ public class UISheen : MonoBehaviour {
 	private IEnumerator WaitTimer() {
 		anim.SetBool("Swipe", false);
 		// Realtime wait, so the sheen keeps running while timeScale is 0.
-		yield return new WaitForSecondsRealtime(Random.Range(1f + startTime, 3f + startTime));
-		startTime = 0;
+		yield return new WaitForSecondsRealtime(Random.Range(1f + startDelay, 3f + startDelay));
+		startDelay = 0;
 		anim.SetBool("Swipe", true);
 	}
 }

@@ -48,7 +48,7 @@ public class VisPort : MonoBehaviour
 
 	private bool hidden;
 
-	private float dist;
+	private float sqrDist;
 
 	private float tmpAngle;
 
@@ -118,8 +118,8 @@ public class VisPort : MonoBehaviour
 		prevHidden = hidden;
 		hidden = false;
 		// Measured on the ground plane only; 144 is 12 squared, so the cutoff is 12 units.
-		dist = Vector2.SqrMagnitude(new Vector2(observer.position.x - visShape.transform.position.x, observer.position.z - visShape.transform.position.z));
-		if (dist > 144f)
+		sqrDist = Vector2.SqrMagnitude(new Vector2(observer.position.x - visShape.transform.position.x, observer.position.z - visShape.transform.position.z));
+		if (sqrDist > 144f)
 		{
 			hidden = true;
 			offScreen = true;
@@ -140,7 +140,7 @@ public class VisPort : MonoBehaviour
 			{
 				// Scale falls with distance, e.g. 5 units away multiplies by 0.5 and 10 units by
 				// 0.
-				sizeParam *= 1f - Mathf.Sqrt(dist) / 10f;
+				sizeParam *= 1f - Mathf.Sqrt(sqrDist) / 10f;
 			}
 		}
 		if (!hidden)

@@ -75,9 +75,9 @@ public class WatchAgainMenu : MonoBehaviour
 		if (adNum >= 1)
 		{
 			TorrinexTimer.Instance().SetNewRewardedAdsTime(180f);
-			foreach (GameObject gameObject in freeGemsButtons)
+			foreach (GameObject button in freeGemsButtons)
 			{
-				gameObject.SetActive(false);
+				button.SetActive(false);
 			}
 		}
 	}

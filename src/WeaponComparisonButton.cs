@@ -19,12 +19,12 @@ public class WeaponComparisonButton : MonoBehaviour
 
 	public void OnPress()
 	{
-		WeaponSlot componentInParent = GetComponentInParent<WeaponSlot>();
-		if (componentInParent != null)
+		WeaponSlot slot = GetComponentInParent<WeaponSlot>();
+		if (slot != null)
 		{
 			// The pickup is captured at press time so a later change in the slot's comparison does
 			// not alter what gets selected.
-			comparedPickup = componentInParent.currentComparisonPickup;
+			comparedPickup = slot.currentComparisonPickup;
 		}
 		GetComponent<Animator>().SetTrigger("Press");
 		if (NetworkedPlayer.myPlayer != null)
@@ -38,10 +38,10 @@ public class WeaponComparisonButton : MonoBehaviour
 	{
 		GetComponent<Animator>().SetBool("Active", false);
 		radialFill.SetBool("Active", false);
-		WeaponSlot componentInParent = GetComponentInParent<WeaponSlot>();
-		if (componentInParent != null)
+		WeaponSlot slot = GetComponentInParent<WeaponSlot>();
+		if (slot != null)
 		{
-			componentInParent.SelectComparedWeapon(comparedPickup);
+			slot.SelectComparedWeapon(comparedPickup);
 		}
 	}
 
