@@ -19,7 +19,7 @@ public class DeathMessageQueue : MonoBehaviour {
 	}
 
 	private void Show(string killerName, string killeeName, KillType killType) {
-		KillReport report = (KillReport)Instantiate(killReportProto, transform);
+		KillReport report = Instantiate(killReportProto, transform);
 		report.SetContents(killerName, killeeName, killType);
 		report.gameObject.SetActive(true);
 		Destroy(report.gameObject, duration);

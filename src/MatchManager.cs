@@ -119,7 +119,7 @@ public class MatchManager : Photon.PunBehaviour {
 			for (int i = 0; i < PhotonNetwork.playerList.Length; i++) {
 				PhotonPlayer p = PhotonNetwork.playerList[i]; 
 				if (p != null) {
-					Text text = (Text)Instantiate(joinLeaveEntry, joinLeavePanel);
+					Text text = Instantiate(joinLeaveEntry, joinLeavePanel);
 					if (p == PhotonNetwork.player) {
 						text.text = Localizer.String("gr_76", false, new string[] {
 							string.Format("<color=#CCFFFF>{0}</color>", p.NickName)
@@ -419,7 +419,7 @@ public class MatchManager : Photon.PunBehaviour {
 				if (PhotonNetwork.room == null) {
 					yield break;
 				}
-				NetworkedPlayer[] networkedPlayers = (NetworkedPlayer[])FindObjectsOfType<NetworkedPlayer>();
+				NetworkedPlayer[] networkedPlayers = FindObjectsOfType<NetworkedPlayer>();
 				foreach (NetworkedPlayer np in networkedPlayers) {
 					if (np != null && np.photonView != null) {
 						np.photonView.RPC("DoSpawn", (np is AIPlayer) ? PhotonNetwork.masterClient : np.photonView.owner);
@@ -466,7 +466,7 @@ public class MatchManager : Photon.PunBehaviour {
 						PhotonNetwork.SetMasterClient(PhotonNetwork.player);
 						yield return new WaitForSeconds(2f);
 
-						NetworkedPlayer[] networkedPlayers = (NetworkedPlayer[])FindObjectsOfType<NetworkedPlayer>();
+						NetworkedPlayer[] networkedPlayers = FindObjectsOfType<NetworkedPlayer>();
 						foreach (NetworkedPlayer np in networkedPlayers) {
 							if (np != null && np.photonView != null) {
 								np.photonView.RPC("DoSpawn", (np is AIPlayer) ? PhotonNetwork.masterClient : np.photonView.owner);
@@ -743,8 +743,7 @@ public class MatchManager : Photon.PunBehaviour {
 		}
 
 		if (killer != null && !string.IsNullOrEmpty(killerName) && !string.IsNullOrEmpty(killeeName)) {
-			UIManager manager = UIManager.Instance();
-			manager.photonView.RPC("ReportKill", PhotonTargets.All, killerName, killeeName);
+			UIManager.Instance().photonView.RPC("ReportKill", PhotonTargets.All, killerName, killeeName);
 		}
 
 		PhotonNetwork.SendOutgoingCommands();
@@ -778,19 +777,16 @@ public class MatchManager : Photon.PunBehaviour {
 
 		// do bounds death
 		ScoreboardEntry playerEntry = new ScoreboardEntry();
-		bool foundPlayer = false;
 		foreach (ScoreboardEntry e in scoreboardEntries) {
 			if (e.player == player && e.aiPhotonViewId == aiPhotonViewId) {
 				playerEntry = e;
-				foundPlayer = true;
 				playerName = playerEntry.name;
 				break;
 			}
 		}
 
 		if (player != null && !string.IsNullOrEmpty(playerName)) {
-			UIManager manager = UIManager.Instance();
-			manager.photonView.RPC("ReportBoundsDeath", PhotonTargets.All, playerName);
+			UIManager.Instance().photonView.RPC("ReportBoundsDeath", PhotonTargets.All, playerName);
 		}
 
 		PhotonNetwork.SendOutgoingCommands();
@@ -828,7 +824,7 @@ public class MatchManager : Photon.PunBehaviour {
 
 	public override void OnPhotonPlayerConnected(PhotonPlayer newPlayer) {
 		if (joinLeavePanel != null && joinLeaveEntry != null) {
-			Text text = (Text)Instantiate(joinLeaveEntry, joinLeavePanel);
+			Text text = Instantiate(joinLeaveEntry, joinLeavePanel);
 			if (newPlayer == PhotonNetwork.player) {
 				text.text = Localizer.String("gr_76", false, new string[] {
 					string.Format("<color=#CCFFFF>{0}</color>", newPlayer.NickName)
@@ -858,7 +854,7 @@ public class MatchManager : Photon.PunBehaviour {
 
 	public override void OnPhotonPlayerDisconnected(PhotonPlayer player) {
 		if (joinLeavePanel != null && joinLeaveEntry != null) {
-			Text text = (Text)Instantiate(joinLeaveEntry, joinLeavePanel);
+			Text text = Instantiate(joinLeaveEntry, joinLeavePanel);
 			if (player == PhotonNetwork.player) {
 				text.text = Localizer.String("gr_188", false, new string[] {
 					string.Format("<color=#CCFFFF>{0}</color>", player.NickName)
@@ -1079,7 +1075,6 @@ public class MatchManager : Photon.PunBehaviour {
 		numRealPlayers = 0;
 		numFakePlayers = 0;
 		if (scoreboardEntries.Count > 0) {
-			System.Collections.Generic.List<PhotonPlayer> playerList = new System.Collections.Generic.List<PhotonPlayer>((System.Collections.Generic.IEnumerable<PhotonPlayer>)PhotonNetwork.playerList);
 			System.Collections.Generic.List<ScoreboardEntry> newSortedScores = new System.Collections.Generic.List<ScoreboardEntry>();
 			foreach (ScoreboardEntry entry in scoreboardEntries) {
 				if (entry.aiPhotonViewId < 0) {
@@ -1193,7 +1188,6 @@ public class MatchManager : Photon.PunBehaviour {
 			stream.SendNext(totalPlayers);
 			stream.SendNext(lootDropped);
 		} else {
-			bool lastMatchStarted = matchStarted;
 			matchStarted = (bool)stream.ReceiveNext();
 			totalPlayers = (int)stream.ReceiveNext();
 			lootDropped = (int)stream.ReceiveNext();

@@ -30,7 +30,7 @@ public class MenuSwitchButton : MonoBehaviour
             // into the next menu.
             if ( mm != null)
             {
-                MatchManager.Instance().CleanUp();
+                mm.CleanUp();
             }
             else
             {

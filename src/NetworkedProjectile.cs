@@ -15,9 +15,8 @@ public class NetworkedProjectile : Photon.MonoBehaviour {
 	public static NetworkedProjectile Create() {
 		// Spawned below the play area. FireRPC moves it into place later.
 		GameObject obj = PhotonNetwork.Instantiate ("Prefabs/NetworkedProjectile", new Vector3(0,-2f,0), Quaternion.identity, 0);
-		NetworkedProjectile p = obj.GetComponent<NetworkedProjectile>();
 
-		return p;
+		return obj.GetComponent<NetworkedProjectile>();
 	}
 
 	public void Fire(Vector3 position, Quaternion rotation, double fireTime) {

@@ -91,7 +91,7 @@ public class ShareSnapshot : MonoBehaviour
                 if (savedInfo != null)
                 {
                     highestRank = savedInfo.rank;
-                    this.makeSnapshot(savedInfo.headId, savedInfo.baseClothingIds, savedInfo.armor, savedInfo.guns, savedInfo.rank);
+                    this.MakeSnapshot(savedInfo.headId, savedInfo.baseClothingIds, savedInfo.armor, savedInfo.guns, savedInfo.rank);
                     return; // early
                 }
             }
@@ -116,11 +116,6 @@ public class ShareSnapshot : MonoBehaviour
     void Update()
     {
 
-    }
-
-    private void makeSnapshot(string headId, string[] baseClothingIds, Clothing.ClothingComboDescriptor[] armor, Gun.GunDescriptor[] guns, int rank)
-    {
-        this.MakeSnapshot(headId, baseClothingIds, armor, guns, rank);
     }
 
 	public void MakeSnapshot(string headId, string[] baseClothingIds, Clothing.ClothingComboDescriptor[] armor, Gun.GunDescriptor[] guns, int rank)

@@ -294,8 +294,7 @@ public class TutorialManager : MatchManager
 
                 // Hides the leftover SMGs and unregisters them from the player before the armour
                 // round.
-                GunPickup[] smgs = FindObjectsOfType<GunPickup>();
-                foreach(GunPickup pickup in smgs)
+                foreach(GunPickup pickup in FindObjectsOfType<GunPickup>())
                 {
                     if (!pickup.IsHidden())
                     {
@@ -343,8 +342,7 @@ public class TutorialManager : MatchManager
             case 9: //clear loot, show goal prompt
 
                 // Clears every visible pickup of any kind before the free-loot phase.
-                WorldPickup[] pickups = FindObjectsOfType<WorldPickup>();
-                foreach(WorldPickup pickup in pickups)
+                foreach(WorldPickup pickup in FindObjectsOfType<WorldPickup>())
                 {
                     if (!pickup.IsHidden())
                     {

@@ -245,7 +245,6 @@ public class UIManager : Photon.PunBehaviour
 			numAlive = scores.Count;
 		}
 
-		string old = playerCountRemaining.text;
 		playerCountRemaining.text = Localizer.String( "gr_53", true, numAlive.ToString() );
 
 		// With one or none left, the result is placed first only when the sole survivor is the
@@ -297,8 +296,7 @@ public class UIManager : Photon.PunBehaviour
 			TutorialManager.Current().QuitTutorial(false);
 		} else {
 			// kill player to end the game
-			NetworkedPlayer[] ps = FindObjectsOfType<NetworkedPlayer>();
-			foreach(NetworkedPlayer p in ps) {
+			foreach(NetworkedPlayer p in FindObjectsOfType<NetworkedPlayer>()) {
 				// A negative AiPhotonViewId marks the human player rather than an AI sharing this
 				// client.
 				if (p.photonView.isMine && p.AiPhotonViewId() < 0) {
