@@ -78,13 +78,13 @@ public class VisPort : MonoBehaviour
 		sizeParam = 0f;
 		if (large)
 		{
-			leftPosition = visShape.transform.position - visShape.transform.right * 1.2f;
-			rightPosition = visShape.transform.position + visShape.transform.right * 1.2f;
+			leftPosition = visShape.transform.position - visShape.transform.right * largeShift;
+			rightPosition = visShape.transform.position + visShape.transform.right * largeShift;
 		}
 		else
 		{
-			leftPosition = visShape.transform.position - visShape.transform.right * 1f;
-			rightPosition = visShape.transform.position + visShape.transform.right * 1f;
+			leftPosition = visShape.transform.position - visShape.transform.right * smallShift;
+			rightPosition = visShape.transform.position + visShape.transform.right * smallShift;
 		}
 		// A random cadence spreads the distant-marker checks of many instances across different
 		// frames.
@@ -119,7 +119,7 @@ public class VisPort : MonoBehaviour
 		hidden = false;
 		// Measured on the ground plane only; 144 is 12 squared, so the cutoff is 12 units.
 		sqrDist = Vector2.SqrMagnitude(new Vector2(observer.position.x - visShape.transform.position.x, observer.position.z - visShape.transform.position.z));
-		if (sqrDist > 144f)
+		if (sqrDist > maxSqrDist)
 		{
 			hidden = true;
 			offScreen = true;
